@@ -4,7 +4,6 @@ using System.Drawing;
 using System.Drawing.Imaging;
 using System.Drawing.Drawing2D;
 using QUASALIX.Math.Geometry.Rectangles;
-using QUASALIX.Math.Geometry.Vectors;
 using QUASALIX.Math.Numeric.Interpolation;
 
 namespace ElroMex.Plugins.Wipes
