@@ -3,6 +3,7 @@ using System.Xml;
 using ElroMex.Core;
 using QUASALIX.Math.Geometry.Rectangles;
 using QUASALIX.Math.Numeric.Interpolation;
+using QUASALIX.Math.Numeric.Random;
 using Xunit;
 using static ElroMex.Tests.EffectDriver;
 
@@ -73,6 +74,8 @@ namespace ElroMex.Tests
         [InlineData(typeof(Plugins.Wipes.VerticalWipeSoftEdgeTB))]
         [InlineData(typeof(Plugins.Wipes.VerticalWipeSoftEdgeBT))]
         [InlineData(typeof(Plugins.Ant.CenteredAntColony))]
+        [InlineData(typeof(Plugins.Blur.Box))]
+        [InlineData(typeof(Plugins.Glass.GlassPerlinNoise))]
         public void CrossingsGoFromSourceToDestination(System.Type _Type)
         {
             AssertSourceToDestination((IPluginCrossing)System.Activator.CreateInstance(_Type));
@@ -94,9 +97,27 @@ namespace ElroMex.Tests
             Assert.Equal(2.5, Interpolator.Linear(2, 4, 0.25), 6);
         }
 
+        [Fact]
+        public void NoiseStaysInRangeRepeatsAndVariesSmoothly()
+        {
+            PerlinNoise3Float noise = PerlinNoise3Float.Build(
+                s => (float)new System.Random(s).NextDouble(), (a, b, t) => a + (b - a) * t, 57, 2513);
+            float min = 1, max = 0;
+            for (int i = 0; i < 400; i++)
+            {
+                float x = i * 0.37f, v = noise.RandomFloat(x, x * 0.5f, 1.3f, 0.5f, 3);
+                Assert.Equal(v, noise.RandomFloat(x, x * 0.5f, 1.3f, 0.5f, 3));
+                Assert.True(System.Math.Abs(v - noise.RandomFloat(x + 0.001f, x * 0.5f, 1.3f, 0.5f, 3)) < 0.02f);
+                min = System.Math.Min(min, v);
+                max = System.Math.Max(max, v);
+            }
+            Assert.True(min >= 0 && max <= 1 && max - min > 0.3f, min + ".." + max);
+        }
+
         [Theory]
         [InlineData(typeof(Plugins.Wipes.HorizontalWipeSoftEdgeLR), "<SoftEdgeRadius>0.37</SoftEdgeRadius>")]
         [InlineData(typeof(Plugins.Wipes.VerticalWipeSoftEdgeBT), "<SoftEdgeRadius>0.37</SoftEdgeRadius>")]
+        [InlineData(typeof(Plugins.Blur.Box), "<BlurRadius>0.42</BlurRadius>")]
         [InlineData(typeof(Plugins.Ant.CenteredAntColony),
             "<MinimumFinishTime>0.5</MinimumFinishTime><PopulationSize>0.7</PopulationSize><UseSourceColor>False</UseSourceColor>")]
         public void SettingsSurviveSaveAndLoad(System.Type _Type, string _Settings)
