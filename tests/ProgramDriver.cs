@@ -1,6 +1,8 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Reflection;
+using System.Windows.Forms;
 using ElroMex.Forms;
 
 // Windows Forms under Mono: the tests' windows are made one test at a time.
@@ -21,6 +23,65 @@ namespace ElroMex.Tests
         {
             Environment.CurrentDirectory = OutputFolder;
             return new FormGeneral();
+        }
+
+        static readonly Queue<KeyValuePair<string, Action<Form>>> answers = new Queue<KeyValuePair<string, Action<Form>>>();
+        static Timer answering;
+
+        /// <summary>
+        /// Answers a coming modal window, after those answered before, as a user would: _Fill
+        /// fills it in, then the enabled button whose text or result is _Button is pressed.
+        /// </summary>
+        public static void Answer(string _Button, Action<Form> _Fill = null)
+        {
+            answers.Enqueue(new KeyValuePair<string, Action<Form>>(_Button, _Fill));
+            if (answering != null) return;
+            answering = new Timer { Interval = 150 };
+            answering.Tick += (s, e) =>
+            {
+                // No window manager here makes a window active: the newest shown one is the dialog.
+                Form dialog = null;
+                Button button = null;
+                for (int i = Application.OpenForms.Count - 1; i >= 0 && button == null && answers.Count > 0; i--)
+                {
+                    dialog = Application.OpenForms[i];
+                    if (dialog.Visible && !(dialog is FormGeneral)) button = Find(dialog, answers.Peek().Key);
+                }
+                if (button == null) return;
+                Action<Form> fill = answers.Dequeue().Value;
+                if (fill != null) fill(dialog);
+                button.PerformClick();
+            };
+            answering.Start();
+        }
+
+        /// <summary>Types a file name into a file dialog.</summary>
+        public static Action<Form> FileName(string _Path)
+        {
+            return f => Focused(f).Text = _Path;
+        }
+
+        static Button Find(Control _Parent, string _Text)
+        {
+            foreach (Control c in _Parent.Controls)
+            {
+                Button b = c as Button;
+                if (b != null && b.Visible && b.Enabled && (b.Text.Replace("&", "") == _Text || b.DialogResult.ToString() == _Text)) return b;
+                b = Find(c, _Text);
+                if (b != null) return b;
+            }
+            return null;
+        }
+
+        static Control Focused(Control _Parent)
+        {
+            foreach (Control c in _Parent.Controls)
+            {
+                if (c.Focused) return c;
+                Control f = Focused(c);
+                if (f != null) return f;
+            }
+            return null;
         }
 
         const BindingFlags Any = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;
