@@ -1,19 +1,14 @@
 using System.Drawing;
-using System.Reflection;
 using System.Windows.Forms;
 using QUASALIX.Controls;
 using QUASALIX.Multimedia.Images.DragAndDrop;
 using Xunit;
+using static ElroMex.Tests.ProgramDriver;
 
 namespace ElroMex.Tests
 {
     public class ImageSlideTests
     {
-        static void Raise(Control _Control, string _Method, object _Args)
-        {
-            _Control.GetType().GetMethod(_Method, BindingFlags.Instance | BindingFlags.NonPublic).Invoke(_Control, new[] { _Args });
-        }
-
         [Fact]
         public void ThumbnailKeepsTheAspectAndFitsTheArea()
         {

@@ -91,6 +91,12 @@ namespace ElroMex.Tests
             return (T)_Object.GetType().GetField(_Field, Any).GetValue(_Object);
         }
 
+        /// <summary>Raises a control's event as its On... method does.</summary>
+        public static void Raise(Control _Control, string _Method, object _Args)
+        {
+            Call(_Control, _Method, _Args);
+        }
+
         public static object Call(object _Object, string _Method, params object[] _Args)
         {
             return _Object.GetType().GetMethod(_Method, Any).Invoke(_Object, _Args);
