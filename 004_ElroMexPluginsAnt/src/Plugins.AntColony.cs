@@ -267,11 +267,13 @@ namespace ElroMex.Plugins.Ant
             _GFrameBuffer.DrawImageUnscaled(_CachedSrc, 0, 0);
 
             // Fully transparent, so pixels no ant has touched let the frame buffer show through
-            // when Proccess draws with SourceOver.
-            _GD.Clear(Color.FromArgb(0,0,0,0));
+            // when Proccess draws with SourceOver. A new bitmap starts so: libgdiplus never draws
+            // a bitmap that Graphics.Clear made transparent, whatever is written into it later.
+            _GD.Dispose();
+            _CachedDst.Dispose();
+            _CachedDst = new Bitmap(_wC, _hC, PixelFormat.Format32bppArgb);
 
             _GS.Dispose();
-            _GD.Dispose();
             _GOriginalDstCopy.Dispose();
         }
         public void Update(double _T) { }

@@ -221,9 +221,11 @@ namespace ElroMex.Plugins.Wipes
       Double _Min = QUASALIX.Math.Numeric.Interpolation.Interpolator.Calibration.Sin((_From - _HardEdgeFirst) / (Double)(_To - _From));
       Double _Max = QUASALIX.Math.Numeric.Interpolation.Interpolator.Calibration.Sin(1.0 - (_To - _HardEdgeLast) / (Double)(_To - _From));
 
-      BitmapData _DA = _Out.LockBits(new Rectangle(_HardEdgeFirst, 0, _HardEdgeLast - _HardEdgeFirst, _Out.Height), System.Drawing.Imaging.ImageLockMode.ReadWrite, PixelFormat.Format32bppArgb);
+      // libgdiplus writes a partly locked rectangle back to the wrong pixels, so the whole bitmap is
+      // locked and the band is reached by offset.
+      BitmapData _DA = _Out.LockBits(new Rectangle(0, 0, _Out.Width, _Out.Height), System.Drawing.Imaging.ImageLockMode.ReadWrite, PixelFormat.Format32bppArgb);
 
-      Byte* _Input0 = (Byte*)_DA.Scan0.ToPointer();
+      Byte* _Input0 = (Byte*)_DA.Scan0.ToPointer() + 4 * _HardEdgeFirst;
       Byte* _Input;
 
       Int32 _Stride = _DA.Stride;
@@ -233,10 +235,10 @@ namespace ElroMex.Plugins.Wipes
       Double _Cal;
       // Columns run from 0 to Width - 2 across the curve, from _Min to _Max. The last column is
       // set to _Max separately, so a one-pixel band gets _Max and never divides by zero.
-      for (; _i < _DA.Width - 1; _i++)
+      for (; _i < (_HardEdgeLast - _HardEdgeFirst) - 1; _i++)
       {
 
-        _Cal = Interpolator.Linear(_Min, _Max, _i / (Double)(_DA.Width - 1));
+        _Cal = Interpolator.Linear(_Min, _Max, _i / (Double)((_HardEdgeLast - _HardEdgeFirst) - 1));
         // Alpha is 255 minus the scaled calibrated value, so the overlay's opacity follows the
         // curve, inverted.
         _Alpha = (Byte)(255 - (Byte)(255.0 * Interpolator.Calibration.Sin(_Cal)));
@@ -253,7 +255,7 @@ namespace ElroMex.Plugins.Wipes
         _Input0 += 4;
       }
 
-      for (; _i < _DA.Width; _i++)
+      for (; _i < (_HardEdgeLast - _HardEdgeFirst); _i++)
       {
 
         _Cal = _Max;
@@ -321,6 +323,9 @@ namespace ElroMex.Plugins.Wipes
       _GC.CompositingMode = System.Drawing.Drawing2D.CompositingMode.SourceOver;
       // Alpha is rebuilt every frame over the unclipped band. The colour channels stay as Begin
       // drew them.
+      // libgdiplus keeps ARGB pixels premultiplied, so colours under an alpha lowered in an
+      // earlier frame are lost: the destination is copied in again before the alpha is set.
+      using (Graphics _GA = Graphics.FromImage(_CachedDstAlpha)) _GA.DrawImageUnscaled(_CachedDst, 0, 0);
       _BuildAlpha(_BlendedSrcX, _IntAlpha, _CachedDstAlpha);
         _GC.DrawImage(_CachedDstAlpha,
           new Rectangle(_HardEdgeFirst, 0,  _HardEdgeLast-_HardEdgeFirst, _FrameBuffer.Height),

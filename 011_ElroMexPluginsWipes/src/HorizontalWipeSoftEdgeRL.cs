@@ -160,9 +160,11 @@ namespace ElroMex.Plugins.Wipes
             double _l = Interpolator.Calibration.Sin((_From - _B) / (double)(_To - _From));
             double _r = Interpolator.Calibration.Sin(1.0 - (_To - _R) / (double)(_To - _From));
 
-            BitmapData _L = _Out.LockBits(new Rectangle(_B, 0, _R - _B, _Out.Height), ImageLockMode.ReadWrite, PixelFormat.Format32bppArgb);
+            // libgdiplus writes a partly locked rectangle back to the wrong pixels, so the whole bitmap is
+            // locked and the band is reached by offset.
+            BitmapData _L = _Out.LockBits(new Rectangle(0, 0, _Out.Width, _Out.Height), ImageLockMode.ReadWrite, PixelFormat.Format32bppArgb);
 
-            byte* _Ptr = (byte*)_L.Scan0.ToPointer();
+            byte* _Ptr = (byte*)_L.Scan0.ToPointer() + 4 * _B;
             byte* _C;
             int _STR = _L.Stride;
 
@@ -175,10 +177,10 @@ namespace ElroMex.Plugins.Wipes
 
             // The last column is written after the loop so that X/(Width-1) is never divided by
             // zero for a one-column lock.
-            for (_X = 0; _X < _L.Width-1; _X++)
+            for (_X = 0; _X < _W-1; _X++)
             {
 
-                _ISN = Interpolator.Linear(_l,_r, _X / (double)(_L.Width-1));
+                _ISN = Interpolator.Linear(_l,_r, _X / (double)(_W-1));
                 
                 // Alpha rises to the right, so the new picture is opaque on the right side of the
                 // band and transparent on the left.
@@ -198,7 +200,7 @@ namespace ElroMex.Plugins.Wipes
 
             _ISN = _r;
             _ALPHA = (byte)(255.0 * Interpolator.Calibration.Sin(_ISN));
-            for (; _X < _L.Width; _X++)
+            for (; _X < _W; _X++)
             {
                 _C = _Ptr;
                 for (_Y = 0; _Y < _L.Height; _Y++)
@@ -249,6 +251,9 @@ namespace ElroMex.Plugins.Wipes
 
             _G.CompositingMode = CompositingMode.SourceOver;
 
+            // libgdiplus keeps ARGB pixels premultiplied, so colours under an alpha lowered in an
+            // earlier frame are lost: the destination is copied in again before the alpha is set.
+            using (Graphics _GA = Graphics.FromImage(_CachedDstAlpha)) _GA.DrawImageUnscaled(_CachedDst, 0, 0);
             _BuildAlpha(_SC, _TG, _CachedDstAlpha);
 
             _G.DrawImage(_CachedDstAlpha, new Rectangle(_HARD, 0, _BL - _HARD, _FrameBuffer.Height),

@@ -510,11 +510,13 @@ namespace ElroMex.Plugins.Wipes
         1.0 - ((double)(_To - To) / (_To - _From)));
 
 
+      // libgdiplus writes a partly locked rectangle back to the wrong pixels, so the whole bitmap is
+      // locked and the band is reached by offset.
       BitmapData OutAlphaData = _Out.LockBits(
-        new Rectangle(0, From, _Out.Width, ToRelative),
+        new Rectangle(0, 0, _Out.Width, _Out.Height),
         ImageLockMode.ReadWrite, PixelFormat.Format32bppArgb);
 
-      byte* pOutAlphaScan0 = (byte*)OutAlphaData.Scan0.ToPointer();
+      byte* pOutAlphaScan0 = (byte*)OutAlphaData.Scan0.ToPointer() + OutAlphaData.Stride * From;
       byte* pOutAlphaScan;
 
       int OutAlphaStrideByte = OutAlphaData.Stride; // in bytes
@@ -527,9 +529,9 @@ namespace ElroMex.Plugins.Wipes
       // Interpolates over Height - 1 steps so the last row lands exactly on Calib1; the last row
       // is written by the loop below, which also covers a band of one row without dividing by
       // zero.
-      for (y = 0; y < OutAlphaData.Height - 1; y++)
+      for (y = 0; y < ToRelative - 1; y++)
       {
-        Calibrated = Interpolator.Linear(Calib0, Calib1, (double)y / (OutAlphaData.Height - 1));
+        Calibrated = Interpolator.Linear(Calib0, Calib1, (double)y / (ToRelative - 1));
         BgraAlpha = (byte)(255 * Interpolator.Calibration.Sin(Calibrated));
 
         pOutAlphaScan = pOutAlphaScan0;
@@ -545,7 +547,7 @@ namespace ElroMex.Plugins.Wipes
         // Next row
         pOutAlphaScan0 += OutAlphaStrideByte;
       }
-      for (; y < OutAlphaData.Height; y++)
+      for (; y < ToRelative; y++)
       {
         Calibrated = Calib1;
         BgraAlpha = (byte)(255 * Interpolator.Calibration.Sin(Calibrated));
@@ -604,6 +606,9 @@ namespace ElroMex.Plugins.Wipes
       // Combining alpha plane
       FrameBufferGraphics.CompositingMode = CompositingMode.SourceOver;
 
+      // libgdiplus keeps ARGB pixels premultiplied, so colours under an alpha lowered in an
+      // earlier frame are lost: the destination is copied in again before the alpha is set.
+      using (Graphics _GA = Graphics.FromImage(_CachedDstAlpha)) _GA.DrawImageUnscaled(_CachedDst, 0, 0);
       _BuildAlpha(j, rInflates, _CachedDstAlpha);
 
       FrameBufferGraphics.DrawImage(_CachedDstAlpha,

@@ -163,9 +163,11 @@ namespace ElroMex.Plugins.Wipes
             double _l = Interpolator.Calibration.Sin((_From - _B) / (double)(_To - _From));
             double _r = Interpolator.Calibration.Sin(1.0 - (_To - _F) / (double)(_To - _From));
 
-            BitmapData _L = _Out.LockBits(new Rectangle(0, _B, _Out.Width, _F - _B), ImageLockMode.ReadWrite, PixelFormat.Format32bppArgb);
+            // libgdiplus writes a partly locked rectangle back to the wrong pixels, so the whole bitmap is
+            // locked and the band is reached by offset.
+            BitmapData _L = _Out.LockBits(new Rectangle(0, 0, _Out.Width, _Out.Height), ImageLockMode.ReadWrite, PixelFormat.Format32bppArgb);
 
-            byte* _Ptr = (byte*)_L.Scan0.ToPointer();
+            byte* _Ptr = (byte*)_L.Scan0.ToPointer() + _L.Stride * _B;
             byte* _C;
             int _STR = _L.Stride;
 
@@ -177,10 +179,10 @@ namespace ElroMex.Plugins.Wipes
 
             // The last row is left out of this loop so that Y/(Height-1) never divides by zero
             // when only one row is locked; that row is written below with _r.
-            for (_Y = 0; _Y < _L.Height-1; _Y++)
+            for (_Y = 0; _Y < _W-1; _Y++)
             {
 
-                _ISN = Interpolator.Linear(_l, _r, _Y / (double)(_L.Height - 1));
+                _ISN = Interpolator.Linear(_l, _r, _Y / (double)(_W - 1));
 
                 // Alpha falls as the band goes down: the new picture is fully opaque above the
                 // band and fades toward the old picture at its lower edge.
@@ -200,7 +202,7 @@ namespace ElroMex.Plugins.Wipes
 
             _ISN = _r;
             _ALPHA = (byte)(255 - (byte)(255.0 * Interpolator.Calibration.Sin(_ISN)));
-            for (; _Y < _L.Height; _Y++)
+            for (; _Y < _W; _Y++)
             {
                 _C = _Ptr;
                 for (_X = 0; _X < _L.Width; _X++)
@@ -253,6 +255,9 @@ namespace ElroMex.Plugins.Wipes
 
             // The alpha must be rebuilt before the band is drawn, because the cache keeps the
             // values from the previous frame.
+            // libgdiplus keeps ARGB pixels premultiplied, so colours under an alpha lowered in an
+            // earlier frame are lost: the destination is copied in again before the alpha is set.
+            using (Graphics _GA = Graphics.FromImage(_CachedDstAlpha)) _GA.DrawImageUnscaled(_CachedDst, 0, 0);
             _BuildAlpha(_SC, _TG, _CachedDstAlpha);
 
             _G.DrawImage(_CachedDstAlpha, new Rectangle(0, _HARD, _FrameBuffer.Width, _BL - _HARD),

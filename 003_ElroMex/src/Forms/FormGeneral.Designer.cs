@@ -38,7 +38,7 @@ namespace ElroMex.Forms
             // 
             // addPicturesDialog
             // 
-            this.addPicturesDialog.Filter = "Picture files (*.bmp, *.jpg,*.jpeg,*.png,*.tiff,*.png)|*.jpg;*.jpeg;*.png;*.tiff;*.tif;*.png;*.bmp";
+            this.addPicturesDialog.Filter = "Picture files (*.bmp, *.jpg,*.jpeg,*.png,*.tiff,*.png)|*.jpg;*.jpeg;*.png;*.tiff;*.tif;*.bmp";
             this.addPicturesDialog.Multiselect = true;
             this.addPicturesDialog.SupportMultiDottedExtensions = true;
             this.addPicturesDialog.Title = "Add pictures...";
