@@ -44,6 +44,20 @@ namespace ElroMex.Tests
             return new[] { first, last };
         }
 
+        /// <summary>Runs a crossing of two pictures that fill the frame, dark red into dark blue, up to its middle frame.</summary>
+        public static Bitmap Halfway(IPluginCrossing _Effect)
+        {
+            Bitmap src = Solid(60, 30, Color.FromArgb(200, 0, 0)), dst = Solid(60, 30, Color.FromArgb(0, 0, 200)), fb = FrameBuffer();
+            _Effect.Begin(1.0, src, dst, fb);
+            for (int i = 0; i <= Frames / 2; i++)
+            {
+                _Effect.Proccess(i / (double)Frames, src, dst, fb);
+                _Effect.Update(1.0 / (1 + Frames));
+            }
+            _Effect.End();
+            return fb;
+        }
+
         /// <summary>Returns copies of the first and the last frame of a display.</summary>
         public static Bitmap[] Display(IPluginDisplay _Effect)
         {

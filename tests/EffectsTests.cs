@@ -81,6 +81,45 @@ namespace ElroMex.Tests
             AssertSourceToDestination((IPluginCrossing)System.Activator.CreateInstance(_Type));
         }
 
+        [Theory]
+        [InlineData(typeof(Plugins.Wipes.HorizontalWipeSoftEdgeLR))]
+        [InlineData(typeof(Plugins.Wipes.HorizontalWipeSoftEdgeRL))]
+        [InlineData(typeof(Plugins.Wipes.VerticalWipeSoftEdgeTB))]
+        [InlineData(typeof(Plugins.Wipes.VerticalWipeSoftEdgeBT))]
+        public void SoftEdgeBandBlendsBothPicturesFrameAfterFrame(System.Type _Type)
+        {
+            IPluginCrossing wipe = (IPluginCrossing)System.Activator.CreateInstance(_Type);
+            XmlDocument doc = new XmlDocument();
+            doc.LoadXml("<Parameters><SoftEdgeRadius>0.4</SoftEdgeRadius></Parameters>");
+            wipe.LoadConfiguration(doc.DocumentElement);
+            // Halfway the band crosses the middle of the frame, and every pixel, in it or beside
+            // it, mixes dark red and dark blue into one full share.
+            Bitmap frame = Halfway(wipe);
+            for (int x = 0; x < frame.Width; x++)
+                for (int y = 0; y < frame.Height; y++)
+                {
+                    Color c = frame.GetPixel(x, y);
+                    Assert.True(System.Math.Abs(c.R + c.B - 200) < 12, c + " at " + x + "," + y);
+                }
+            AssertColor(Color.FromArgb(100, 0, 100), frame, Middle);
+        }
+
+        [Fact]
+        public void AntsBringTheNextPictureBeforeItFadesIn()
+        {
+            XmlDocument doc = new XmlDocument();
+            doc.LoadXml("<Parameters><UseSourceColor>False</UseSourceColor></Parameters>");
+            IPluginCrossing ants = new Plugins.Ant.CenteredAntColony();
+            ants.LoadConfiguration(doc.DocumentElement);
+            Bitmap frame = Halfway(ants);
+            int blue = 0;
+            for (int x = 0; x < frame.Width; x++)
+                for (int y = 0; y < frame.Height; y++)
+                    if (frame.GetPixel(x, y).B > 100) blue++;
+            // The blue picture itself is laid over at alpha^4, 6% halfway; the ants bring much more.
+            Assert.True(blue > frame.Width * frame.Height / 4, blue + " blue pixels");
+        }
+
         [Fact]
         public void PackFitsWideAndTallPicturesCentred()
         {
