@@ -27,6 +27,7 @@ namespace ElroMex.Tests
 
         static readonly Queue<KeyValuePair<string, Action<Form>>> answers = new Queue<KeyValuePair<string, Action<Form>>>();
         static Timer answering;
+        static Form found;
 
         /// <summary>
         /// Answers a coming modal window, after those answered before, as a user would: _Fill
@@ -47,7 +48,9 @@ namespace ElroMex.Tests
                     dialog = Application.OpenForms[i];
                     if (dialog.Visible && !(dialog is FormGeneral)) button = Find(dialog, answers.Peek().Key);
                 }
-                if (button == null) return;
+                // A dialog is answered on the tick after it is found, once it has finished opening.
+                if (button == null || dialog != found) { found = dialog; return; }
+                found = null;
                 Action<Form> fill = answers.Dequeue().Value;
                 if (fill != null) fill(dialog);
                 button.PerformClick();
@@ -61,13 +64,19 @@ namespace ElroMex.Tests
             return f => Focused(f).Text = _Path;
         }
 
+        /// <summary>The button with this text, else (for buttons that show only a picture) with this result.</summary>
         static Button Find(Control _Parent, string _Text)
+        {
+            return Find(_Parent, b => b.Text.Replace("&", "") == _Text) ?? Find(_Parent, b => b.DialogResult.ToString() == _Text);
+        }
+
+        static Button Find(Control _Parent, Predicate<Button> _Match)
         {
             foreach (Control c in _Parent.Controls)
             {
                 Button b = c as Button;
-                if (b != null && b.Visible && b.Enabled && (b.Text.Replace("&", "") == _Text || b.DialogResult.ToString() == _Text)) return b;
-                b = Find(c, _Text);
+                if (b != null && b.Visible && b.Enabled && _Match(b)) return b;
+                b = Find(c, _Match);
                 if (b != null) return b;
             }
             return null;

@@ -49,7 +49,13 @@ namespace ElroMex.Tests
         [Fact]
         public void AddPicturesSkipsOthersAndDuplicatesAndSortsTheBar()
         {
-            FormGeneral form = StartWith("c.png", "a.png", "note.png", "a.png", "b.jpg");
+            FormGeneral form = Start();
+            form.Show();
+            Answer("Open", FileName(Pictures()));
+            Answer("Open", FileName("\"c.png\" \"a.png\" \"note.png\""));
+            Call(form, "buttonAddImage_Click", null, EventArgs.Empty);
+            Answer("Open", FileName("\"a.png\" \"b.jpg\""));
+            Call(form, "buttonAddImage_Click", null, EventArgs.Empty);
             List<ImageSlide> bar = Thumbnails(form);
             Assert.Equal(new[] { "c.png", "b.jpg", "a.png" }, bar.ConvertAll(s => s.TextLine1));
             Assert.Equal("48x64", bar[1].TextLine2);
@@ -164,10 +170,11 @@ namespace ElroMex.Tests
             form.Dispose();
         }
 
-        [Fact(Skip = "Mono's save dialog, answered by the test helper, sometimes never returns here; passes when it does")]
+        [Fact]
         public void SavedProjectOpensWithItsSlidesEffectsAndSettings()
         {
             string file = Path.Combine(Pictures(), "show.slides");
+            File.Delete(file);
             FormGeneral form = Project();
             Answer("Save", FileName(file));
             Call(form, "buttonSaveProj_Click", null, EventArgs.Empty);
@@ -183,6 +190,18 @@ namespace ElroMex.Tests
             Assert.Equal("<BlurRadius>0.4</BlurRadius>", EffectDriver.Save(Slide(opened, 0).EffectsInfo.cross).InnerXml);
             Assert.Equal(2, Thumbnails(opened).Count);
             opened.Dispose();
+        }
+
+        [Fact]
+        public void CloseWithChangesStaysOnCancelAndQuitsOnNo()
+        {
+            FormGeneral form = Project();
+            Answer("Cancel");
+            form.Close();
+            Assert.False(form.IsDisposed);
+            Answer("No");
+            form.Close();
+            Assert.True(form.IsDisposed);
         }
 
         [Fact]
@@ -216,7 +235,7 @@ namespace ElroMex.Tests
             form.Dispose();
         }
 
-        [Fact(Skip = "Mono's save dialog, answered by the test helper, sometimes never returns here; passes when it does")]
+        [Fact]
         public void RenderRefusesEmptySlotsThenWritesTheFramesItCounts()
         {
             FormGeneral form = Project();
@@ -228,6 +247,7 @@ namespace ElroMex.Tests
             Raise(tape, "OnKeyDown", new KeyEventArgs(Keys.Delete));
 
             string avi = Path.Combine(Pictures(), "show.avi");
+            File.Delete(avi);
             int announced = 0;
             Answer("OK", f =>
             {
