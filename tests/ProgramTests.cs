@@ -176,6 +176,8 @@ namespace ElroMex.Tests
             string file = Path.Combine(Pictures(), "show.slides");
             File.Delete(file);
             FormGeneral form = Project();
+            Raise(Get<PictureTape>(form, "projectTape"), "OnKeyDown", new KeyEventArgs(Keys.Insert));
+            Answer("Yes");
             Answer("Save", FileName(file));
             Call(form, "buttonSaveProj_Click", null, EventArgs.Empty);
             Assert.Equal("['" + file + "'] - ElroMex", form.Text);
