@@ -31,31 +31,29 @@ namespace ElroMex.Tests
         /// <summary>Returns copies of the first and the last frame of a crossing.</summary>
         public static Bitmap[] Cross(IPluginCrossing _Effect)
         {
-            Bitmap src = Source(), dst = Destination(), fb = FrameBuffer(), first = null;
-            _Effect.Begin(1.0, src, dst, fb);
-            for (int i = 0; i <= Frames; i++)
+            return Cross(_Effect, Source(), Destination(), Frames);
+        }
+
+        /// <summary>Runs a crossing of two pictures that fill the frame, dark red into dark blue, up to its middle frame.</summary>
+        public static Bitmap Halfway(IPluginCrossing _Effect)
+        {
+            return Cross(_Effect, Solid(60, 30, Color.FromArgb(200, 0, 0)), Solid(60, 30, Color.FromArgb(0, 0, 200)), Frames / 2)[1];
+        }
+
+        /// <summary>Returns copies of the first frame and of frame _Last of a crossing.</summary>
+        static Bitmap[] Cross(IPluginCrossing _Effect, Bitmap _Src, Bitmap _Dst, int _Last)
+        {
+            Bitmap fb = FrameBuffer(), first = null;
+            _Effect.Begin(1.0, _Src, _Dst, fb);
+            for (int i = 0; i <= _Last; i++)
             {
-                _Effect.Proccess(i / (double)Frames, src, dst, fb);
+                _Effect.Proccess(i / (double)Frames, _Src, _Dst, fb);
                 if (i == 0) first = new Bitmap(fb);
                 _Effect.Update(1.0 / (1 + Frames));
             }
             Bitmap last = new Bitmap(fb);
             _Effect.End();
             return new[] { first, last };
-        }
-
-        /// <summary>Runs a crossing of two pictures that fill the frame, dark red into dark blue, up to its middle frame.</summary>
-        public static Bitmap Halfway(IPluginCrossing _Effect)
-        {
-            Bitmap src = Solid(60, 30, Color.FromArgb(200, 0, 0)), dst = Solid(60, 30, Color.FromArgb(0, 0, 200)), fb = FrameBuffer();
-            _Effect.Begin(1.0, src, dst, fb);
-            for (int i = 0; i <= Frames / 2; i++)
-            {
-                _Effect.Proccess(i / (double)Frames, src, dst, fb);
-                _Effect.Update(1.0 / (1 + Frames));
-            }
-            _Effect.End();
-            return fb;
         }
 
         /// <summary>Returns copies of the first and the last frame of a display.</summary>

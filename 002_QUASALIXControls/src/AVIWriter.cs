@@ -34,7 +34,9 @@ namespace QUASALIX.Multimedia.Video.AviIO {
 
             width = _Width;
             height = _Height;
-            frameSize = ((width * 3 + 3) & ~3) * height;
+            // Rows are padded to four bytes.
+            row = new byte[(width * 3 + 3) & ~3];
+            frameSize = row.Length * height;
             frames = 0;
             index = new List<int>();
 
@@ -91,9 +93,6 @@ namespace QUASALIX.Multimedia.Video.AviIO {
         /// Appends one frame; the bitmap has the size given to Open.
         /// </summary>
         public void AddFrame(Bitmap _Frame) {
-            int rowSize = (width * 3 + 3) & ~3;
-            byte[] row = new byte[rowSize];
-
             index.Add((int)(writer.BaseStream.Position - (moviAt + 8)));
             fourCC("00db"); writer.Write(frameSize);
 
@@ -151,6 +150,7 @@ namespace QUASALIX.Multimedia.Video.AviIO {
         private BinaryWriter writer;
         private int width;
         private int height;
+        private byte[] row;
         private int frameSize;
         private int frames;
         private List<int> index;
