@@ -79,6 +79,10 @@ namespace ElroMex.Tests
             Assert.Equal("None", cross.SelectedItem);
             Assert.Same(form, assignator.Parent);
             form.Dispose();
+
+            // Started from a folder with no plugins beside it, the program still starts.
+            Environment.CurrentDirectory = Path.GetTempPath();
+            new FormGeneral().Dispose();
         }
 
         static readonly MouseEventArgs Click = new MouseEventArgs(MouseButtons.Left, 1, 5, 5, 0);
@@ -99,6 +103,13 @@ namespace ElroMex.Tests
             Raise(bar[2], "OnKeyDown", new KeyEventArgs(Keys.Delete));
             Assert.Equal(2, bar.Count);
             Assert.EndsWith("b.jpg", big.TextLine1);
+
+            // A picture added after the selection sorts before it; Delete still takes the focused one.
+            ImageSlide selected = bar[1];
+            Call(form, "AddPhoto", Path.Combine(Pictures(), "d.bmp"));
+            Call(form, "SortSlides");
+            Raise(selected, "OnKeyDown", new KeyEventArgs(Keys.Delete));
+            Assert.Equal(new[] { "d.bmp", "c.png" }, bar.ConvertAll(s => s.TextLine1));
             form.Dispose();
         }
 
@@ -145,6 +156,7 @@ namespace ElroMex.Tests
 
             Raise(tape, "OnMouseDown", new MouseEventArgs(MouseButtons.Left, 1, 60, 10, 0));
             Assert.Equal(48, Get<ImageSlide>(form, "slideBig").Slide.Height);
+            Assert.Same(tape.GetSlide(0), tape.SelectedImage);
             Assert.Same(Slide(form, 0).EffectsInfo, Get<EffectsAssignator>(form, "_EffectsAssignator").currentSlide);
 
             Raise(tape, "OnKeyDown", new KeyEventArgs(Keys.Insert));
@@ -153,6 +165,12 @@ namespace ElroMex.Tests
             Raise(tape, "OnKeyDown", new KeyEventArgs(Keys.Delete));
             Assert.Equal(2, tape.ImageCount);
             Assert.NotNull(Slide(form, 0));
+
+            // The trailing empty slot stays, and so does the selection on it.
+            Raise(tape, "OnMouseDown", new MouseEventArgs(MouseButtons.Left, 1, 60, 2 * tape.FrameHeight + 10, 0));
+            Raise(tape, "OnKeyDown", new KeyEventArgs(Keys.Delete));
+            Assert.Equal(2, tape.ImageCount);
+            Assert.Equal(2, tape.SelectedImageIndex);
             form.Dispose();
         }
 
@@ -164,6 +182,12 @@ namespace ElroMex.Tests
             Assert.Equal("<BlurRadius>0.4</BlurRadius>", EffectDriver.Save(Slide(form, 0).EffectsInfo.cross).InnerXml);
 
             EffectsAssignator assignator = Get<EffectsAssignator>(form, "_EffectsAssignator");
+            // Back from the empty slot, the slide's blur can be configured again.
+            PictureTape tape = Get<PictureTape>(form, "projectTape");
+            Raise(tape, "OnMouseDown", new MouseEventArgs(MouseButtons.Left, 1, 60, 2 * tape.FrameHeight + 10, 0));
+            Raise(tape, "OnMouseDown", new MouseEventArgs(MouseButtons.Left, 1, 60, 10, 0));
+            Assert.True(Get<Button>(assignator, "buttonCrossConfig").Enabled);
+
             assignator.Close();
             Assert.False(assignator.Visible);
             Assert.False(assignator.IsDisposed);
@@ -211,18 +235,21 @@ namespace ElroMex.Tests
         {
             string folder = Pictures(), file = Path.Combine(folder, "unknown.slides"), other = Path.Combine(folder, "other.slides");
             File.WriteAllText(file, "<?xml version=\"1.0\"?><Project><Slides><Slide><Path>" + Path.Combine(folder, "a.png")
-                + "</Path><CrossPlugin><Name>[Gone]</Name><Version>1.0</Version><Build>000</Build></CrossPlugin></Slide></Slides></Project>");
+                + "</Path><CrossPlugin><Name>[Gone]</Name><Version>1.0</Version><Build>000</Build></CrossPlugin></Slide>"
+                + "<Slide><Path>" + Path.Combine(folder, "gone.png") + "</Path></Slide></Slides></Project>");
             File.WriteAllText(other, "<?xml version=\"1.0\"?><Other/>");
             FormGeneral form = Start();
             form.Show();
             Answer("Open", FileName(file));
             Call(form, "buttonOpenProj_Click", null, EventArgs.Empty);
             Assert.Equal("None", Slide(form, 0).EffectsInfo.cross.Name);
+            // A picture that is gone keeps its slide.
+            Assert.EndsWith("gone.png", Slide(form, 1).FileName);
 
             Answer("Open", FileName(other));
             Answer("OK");
             Call(form, "buttonOpenProj_Click", null, EventArgs.Empty);
-            Assert.Equal(1, Get<PictureTape>(form, "projectTape").ImageCount);
+            Assert.Equal(2, Get<PictureTape>(form, "projectTape").ImageCount);
             form.Dispose();
         }
 

@@ -22,6 +22,8 @@ namespace QUASALIX.Controls {
             if (disposing && (components != null)) {
                 components.Dispose();
             }
+            // The tape owns its slide pictures, which are copies.
+            if (disposing) data.Factory.Clear();
             base.Dispose(disposing);
         }
 
@@ -863,18 +865,22 @@ namespace QUASALIX.Controls {
                 tapeHOrigin += __H;
                 tapeVOrigin += __V;
             }
+
+            borders.Dispose();
+            borders_selected.Dispose();
+            Attrib.Dispose();
         }
 
         /// <summary>
-        /// The X position must fall inside the slide column. Rows start at Y 0 and step by
-        /// FrameHeight, with each row SlideHeight tall, so a point in the gap between slides
+        /// The X position must fall inside the slide column. Rows start at VerticalIndent, where
+        /// DrawTape draws the first slide, and step by FrameHeight, with each row SlideHeight tall, so a point in the gap between slides
         /// returns -1. Indices run up to ImageCount, which includes the trailing empty slot.
         /// </summary>
         private int _FindFrameV(int _X, int _Y) {
             if (_X < HorizontalIndent || _X >= HorizontalIndent + SlideWidth)
                 return -1;
 
-            int i, c = 0;
+            int i, c = VerticalIndent;
 
             for (i = 0; i < ImageCount + 1; ++i) {
                 if (_Y >= c && _Y < c + SlideHeight)
@@ -893,7 +899,7 @@ namespace QUASALIX.Controls {
             if (_Y < VerticalIndent || _Y >= VerticalIndent + SlideHeight)
                 return -1;
 
-            int i, c = 0;
+            int i, c = HorizontalIndent;
 
             for (i = 0; i < ImageCount + 1; ++i) {
                 if (_X >= c && _X < c + SlideWidth)
@@ -1006,17 +1012,23 @@ namespace QUASALIX.Controls {
         }
 
         private void vScrollBar_Scroll(object sender, ScrollEventArgs e) {
+            // Scroll comes before the bar takes its new value.
+            vScrollBar.Value = e.NewValue;
             Recalculate();
         }
         #endregion
 
         private void hScrollBar_Scroll(object sender, ScrollEventArgs e) {
+            hScrollBar.Value = e.NewValue;
             Recalculate();
         }
 
         private void PictureTape_KeyDown(object sender, KeyEventArgs e) {
             switch (e.KeyCode) { 
                 case Keys.Delete:
+                    // The trailing empty slot can't be removed, so there is nothing to report.
+                    if (SelectedImageIndex == ImageCount) break;
+
                     RemoveSlide(SelectedImageIndex);
 
                     // After a removal the same index points to the next slide, so the selection
@@ -1045,8 +1057,8 @@ namespace QUASALIX.Controls {
             int index = _FindFrame(e.X, e.Y);
 
             if (index != -1) {
-                // This writes the field directly, so SelectedImage is not reassigned here.
-                selectedImageIndex = index;
+                // Through the property, so SelectedImage follows the selection.
+                SelectedImageIndex = index;
                 if (OnSelect != null) OnSelect.Invoke(sender, index);
             }
 

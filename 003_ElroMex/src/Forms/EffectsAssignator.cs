@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Windows.Forms;
 using ElroMex.Core;
 
@@ -12,6 +13,12 @@ namespace ElroMex.Forms
         /// </summary>
         FormGeneral.PluginsCollection _Plugins = null;
         FormGeneral._SlideInfo _currentSlide = null;
+        /// <summary>
+        /// The types behind the combo items, index for index: a type that can't be instantiated
+        /// has no item.
+        /// </summary>
+        List<Type> _DisplayTypes = new List<Type>();
+        List<Type> _CrossTypes = new List<Type>();
         /// <summary>
         /// While true, SelectedIndexChanged handlers only refresh buttons and labels instead of
         /// replacing the slide's effect with a new instance.
@@ -39,9 +46,7 @@ namespace ElroMex.Forms
         /// <returns></returns>
         public IPluginDisplay GetNoneDisplay()
         {
-            // Assumes the combo index matches the collection index; this holds only while every
-            // plugin type could be instantiated in _UpdateInterface.
-            Type NoneType = _Plugins.DisplayCollection[_DefaultDisplayIndex];
+            Type NoneType = _DisplayTypes[_DefaultDisplayIndex];
             return Activator.CreateInstance(NoneType) as IPluginDisplay;
         }
 
@@ -51,7 +56,7 @@ namespace ElroMex.Forms
         /// <returns></returns>
         public IPluginCrossing GetNoneCross()
         {
-            Type NoneType = _Plugins.CrossCollection[_DefaultCrossIndex];
+            Type NoneType = _CrossTypes[_DefaultCrossIndex];
             return Activator.CreateInstance(NoneType) as IPluginCrossing;
         }
 
@@ -145,6 +150,8 @@ namespace ElroMex.Forms
                 }
                 // Called explicitly because a match found at the already selected index raises no
                 // SelectedIndexChanged.
+                buttonDisplayConfig.Enabled = value.display.CanConfigure;
+                buttonCrossConfig.Enabled = value.cross.CanConfigure;
                 _UpdateDescriptionLabels();
                 _CreatingInstanseForbidden = false;
             }
@@ -175,6 +182,8 @@ namespace ElroMex.Forms
         {
             comboBoxCrossEffect.Items.Clear();
             comboBoxDisplayEffect.Items.Clear();
+            _CrossTypes.Clear();
+            _DisplayTypes.Clear();
             IPluginDisplay disp = null;
             int i = 0;
             foreach (Type t in _Plugins.DisplayCollection)
@@ -188,6 +197,7 @@ namespace ElroMex.Forms
                     continue;
                 }
                 comboBoxDisplayEffect.Items.Add(disp.Name);
+                _DisplayTypes.Add(t);
                 // The last type named "None" becomes the default and the initial selection.
                 if (disp.Name=="None")
                 {
@@ -209,6 +219,7 @@ namespace ElroMex.Forms
                     continue;
                 }
                 comboBoxCrossEffect.Items.Add(cross.Name);
+                _CrossTypes.Add(t);
                 if (cross.Name == "None")
                 {
                     comboBoxCrossEffect.SelectedIndex = i;
@@ -260,8 +271,7 @@ namespace ElroMex.Forms
             }
             if (!_CreatingInstanseForbidden)
             {
-                // The combo index is used directly as the index into DisplayCollection.
-                _currentSlide.display = Activator.CreateInstance(_Plugins.DisplayCollection[comboBoxDisplayEffect.SelectedIndex]) as IPluginDisplay;
+                _currentSlide.display = Activator.CreateInstance(_DisplayTypes[comboBoxDisplayEffect.SelectedIndex]) as IPluginDisplay;
                 (this.ParentForm as FormGeneral).ProjectChanged();
             }
             // Runs even while instance creation is forbidden, so the button follows the slide's
@@ -282,8 +292,7 @@ namespace ElroMex.Forms
             }
             if (!_CreatingInstanseForbidden)
             {
-                // The combo index is used directly as the index into CrossCollection.
-                _currentSlide.cross = Activator.CreateInstance(_Plugins.CrossCollection[comboBoxCrossEffect.SelectedIndex]) as IPluginCrossing;
+                _currentSlide.cross = Activator.CreateInstance(_CrossTypes[comboBoxCrossEffect.SelectedIndex]) as IPluginCrossing;
                 (this.ParentForm as FormGeneral).ProjectChanged();
             }
             buttonCrossConfig.Enabled = _currentSlide.cross.CanConfigure;

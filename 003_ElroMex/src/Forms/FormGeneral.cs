@@ -64,11 +64,12 @@ namespace ElroMex.Forms
             /// Scans only the given folder, not subfolders, and only files whose extension is
             /// exactly ".dll"; the compare is case-sensitive. A file that fails to load as an
             /// assembly, or whose types can't be listed, is skipped. Each matching type is kept
-            /// only if it can be built with no arguments.
+            /// only if it can be built with no arguments. A missing folder loads nothing.
             /// </summary>
             public void LoadFromDirectory(String _Path)
             {
                 DirectoryInfo dir = new DirectoryInfo(_Path);
+                if (!dir.Exists) return;
                 FileInfo[] FileList = dir.GetFiles();
                 List<String> ExternLibs = new List<String>();
 
@@ -216,7 +217,10 @@ namespace ElroMex.Forms
             _Plugins = new PluginsCollection();
 
             //Load Plugins
-            _Plugins.LoadFromDirectory(Environment.CurrentDirectory + "\\plugins");
+            String pluginsPath = Environment.CurrentDirectory + "\\plugins";
+            // Started from another folder, the plug-ins beside the program are loaded.
+            if (!Directory.Exists(pluginsPath)) pluginsPath = Path.Combine(Application.StartupPath, "plugins");
+            _Plugins.LoadFromDirectory(pluginsPath);
 
             //Create the Effects assignator object
             _EffectsAssignator = new EffectsAssignator();
@@ -339,6 +343,8 @@ namespace ElroMex.Forms
             foreach (ImageSlide slide in _ProjectSlides)
             {
                 panelProjectCore.Controls.Remove(slide);
+                slide.Slide.Dispose();
+                slide.Dispose();
             }
 
             _ProjectFiles.Clear();
@@ -499,8 +505,8 @@ namespace ElroMex.Forms
             {
                 case Keys.Left:
 
-                    //Copy selected slide index
-                    nextSelectedSlide = _SelectedSlide;
+                    //Copy the index of the slide the key was pressed on
+                    nextSelectedSlide = _ProjectSlides.IndexOf((ImageSlide)sender);
                     //Add 1 to go to the next slide
                     nextSelectedSlide++;
                     //Check boundaries for slide
@@ -513,8 +519,8 @@ namespace ElroMex.Forms
 
                 case Keys.Right:
 
-                    //Copy selected slide index
-                    nextSelectedSlide = _SelectedSlide;
+                    //Copy the index of the slide the key was pressed on
+                    nextSelectedSlide = _ProjectSlides.IndexOf((ImageSlide)sender);
                     //Subtract 1 to go to the previous slide
                     nextSelectedSlide--;
                     //Check boundaries for slide
@@ -538,9 +544,9 @@ namespace ElroMex.Forms
             {
                 case Keys.Delete:
 
-                    //Remove selected slide
+                    //Remove the slide the key was pressed on; a sort may have moved it since it was selected
 
-                    r = _SelectedSlide;
+                    r = _ProjectSlides.IndexOf(photo);
 
                     photo = _ProjectSlides[r];
 
@@ -629,8 +635,8 @@ namespace ElroMex.Forms
                 {
                     slideBig.Slide.Dispose();
                     slideBig.Slide = null;
-                    _EffectsAssignator.currentSlide = null;
                 }
+                _EffectsAssignator.currentSlide = null;
 
                 return;
             }
@@ -871,7 +877,7 @@ namespace ElroMex.Forms
             {
                 //Creates experimental objects
                 XmlDocument  doc  = new XmlDocument();
-                XmlTextReader read;
+                XmlTextReader read = null;
 
                 try
                 {
@@ -889,6 +895,11 @@ namespace ElroMex.Forms
                     MessageBox.Show(this, "Can't open the project", "Error", MessageBoxButtons.OK, MessageBoxIcon.Exclamation);
                     //Terminate downloading. 
                     return;
+                }
+                finally
+                {
+                    // The document holds the whole file now, so the file is let go at once.
+                    if (read != null) read.Close();
                 }
                 //File not corrupted?
 
@@ -964,8 +975,11 @@ namespace ElroMex.Forms
                                                     j = projectTape.ImageCount;
 
                                                     // ImageCount is the next free index, so each loaded
-                                                    // slide is appended to the end of the tape.
-                                                    projectTape.SetSlide(j, new Bitmap(_Path));
+                                                    // slide is appended to the end of the tape. A picture
+                                                    // that can't be read leaves its slide without one.
+                                                    Bitmap picture = null;
+                                                    try { picture = new Bitmap(_Path); } catch { }
+                                                    projectTape.SetSlide(j, picture);
                                                     projectTape.TurnToThumbnail(j);
                                                     projectTape.SetSlideTag(j, _slide);
 
@@ -1210,14 +1224,13 @@ namespace ElroMex.Forms
                                 blockNodeParams = doc.CreateNode(XmlNodeType.Element, "Parameters", "");
                                 try
                                 {
-                                    // If a plugin throws while saving its settings, that whole
-                                    // slide is left out of the file, because continue skips
-                                    // appending blockNodeSlide.
+                                    // If a plugin throws while saving its settings, the project
+                                    // is not saved, as when the file can't be written.
                                     tagTest.EffectsInfo.display.SaveConfiguration(doc, blockNodeParams);
                                 }
                                 catch
                                 {
-                                    continue;
+                                    return DialogResult.Cancel;
                                 }
                             }
 
@@ -1258,13 +1271,12 @@ namespace ElroMex.Forms
                                 blockNodeParams = doc.CreateNode(XmlNodeType.Element, "Parameters", "");
                                 try
                                 {
-                                    // As with the display plugin, a failure here drops the whole
-                                    // slide from the file.
+                                    // As with the display plugin, a failure here fails the save.
                                     tagTest.EffectsInfo.cross.SaveConfiguration(doc, blockNodeParams);
                                 }
                                 catch
                                 {
-                                    continue;
+                                    return DialogResult.Cancel;
                                 }
                             }
 
@@ -1374,8 +1386,8 @@ namespace ElroMex.Forms
         {
             ClearPhotos();
             projectTape.Clear();
-            // The preview bitmap is cleared here without being disposed, unlike in the selection
-            // handlers.
+            // The preview bitmap is disposed, as in the selection handlers.
+            if (slideBig.Slide != null) slideBig.Slide.Dispose();
             slideBig.Slide = null;
             _ProjectChanged = false;
             _SetProjectName("Untitled");

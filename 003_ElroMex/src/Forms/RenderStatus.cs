@@ -396,8 +396,9 @@ namespace ElroMex.Forms
 				// neither looked up nor loaded again.
 				if(slideTagA == null) slideTagA = _ProjectData[slideTagNum];
 
-				// A null slide or empty file name renders as a black frame at output size.
-				if(slideTagA == null || slideTagA.FileName == "")
+				// A null slide or empty file name renders as a black frame at output size, unless a
+				// crossfade already passed that frame on.
+				if((slideTagA == null || slideTagA.FileName == "") && bitmapA == null)
 				{
 					bitmapA = new Bitmap(width, height, System.Drawing.Imaging.PixelFormat.Format24bppRgb);
 					Graphics g = Graphics.FromImage(bitmapA);
@@ -564,9 +565,20 @@ namespace ElroMex.Forms
 				}
 			}
 
+			// A cancelled render still holds the slides it was showing; they are let go here.
+			if (RenderCancel)
+			{
+				if (bitmapA != null) bitmapA.Dispose();
+				if (bitmapB != null) bitmapB.Dispose();
+			}
+
 			_CurrentRenderState.wr.Close();
 
+			// Under the lock, so the preview never draws the frame while it is disposed.
+			Monitor.Enter(rpi);
+			rpi.CurrentFrame = null;
 			bitmapC.Dispose();
+			Monitor.Exit(rpi);
 
 			// Setting Cancel makes RunWorkerCompleted report Cancelled instead of a normal finish.
 			if (RenderCancel) e.Cancel = true;
@@ -586,6 +598,9 @@ namespace ElroMex.Forms
 					progressBar.Maximum = RInfo.ProgressMaxValue;
 					progressBar.Value = RInfo.ProgressValue;
 					labelFrame.Text = RInfo.labelText;
+
+					// Reports still queued when rendering ends find the frame gone.
+					if (RInfo.CurrentFrame == null) return;
 
 					// The first report only allocates a preview buffer of the frame size; frames
 					// are copied into it from the next report on.
