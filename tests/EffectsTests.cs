@@ -161,14 +161,25 @@ namespace ElroMex.Tests
             "<MinimumFinishTime>0.5</MinimumFinishTime><PopulationSize>0.7</PopulationSize><UseSourceColor>False</UseSourceColor>")]
         public void SettingsSurviveSaveAndLoad(System.Type _Type, string _Settings)
         {
+            // Settings saved with decimal commas load on a machine with decimal points, then save
+            // and load again on a machine with decimal commas.
             XmlDocument doc = new XmlDocument();
-            doc.LoadXml("<Parameters>" + _Settings + "</Parameters>");
+            doc.LoadXml("<Parameters>" + _Settings.Replace('.', ',') + "</Parameters>");
             IPluginCrossing first = (IPluginCrossing)System.Activator.CreateInstance(_Type);
             first.LoadConfiguration(doc.DocumentElement);
 
-            IPluginCrossing second = (IPluginCrossing)System.Activator.CreateInstance(_Type);
-            second.LoadConfiguration(Save(first));
-            Assert.Equal(_Settings, Save(second).InnerXml);
+            System.Globalization.CultureInfo culture = System.Threading.Thread.CurrentThread.CurrentCulture;
+            System.Threading.Thread.CurrentThread.CurrentCulture = new System.Globalization.CultureInfo("de-DE");
+            try
+            {
+                IPluginCrossing second = (IPluginCrossing)System.Activator.CreateInstance(_Type);
+                second.LoadConfiguration(Save(first));
+                Assert.Equal(_Settings, Save(second).InnerXml);
+            }
+            finally
+            {
+                System.Threading.Thread.CurrentThread.CurrentCulture = culture;
+            }
         }
     }
 }

@@ -170,6 +170,7 @@ namespace ElroMex.Plugins.SinInterpolationFades
                 0, 0, _FrameBuffer.Width, _FrameBuffer.Height, GraphicsUnit.Pixel, Ia);
           }
           Final.Dispose();
+          Ia.Dispose();
         }
 
         /// <summary>

@@ -30,12 +30,12 @@ namespace ElroMex.Plugins.Ant
         {
             XmlNode _MinTime = _Doc.CreateNode(XmlNodeType.Element, "MinimumFinishTime", "");
             XmlNode _MinTimeText = _Doc.CreateNode(XmlNodeType.Text, "MinimumFinishTime", "");
-            _MinTimeText.Value = _TimeFrom.ToString();
+            _MinTimeText.Value = _TimeFrom.ToString(System.Globalization.CultureInfo.InvariantCulture);
             _MinTime.AppendChild(_MinTimeText);
 
             XmlNode _PopSize = _Doc.CreateNode(XmlNodeType.Element, "PopulationSize", "");
             XmlNode _PopSizeText = _Doc.CreateNode(XmlNodeType.Text, "PopulationSize", "");
-            _PopSizeText.Value = _Volume.ToString();
+            _PopSizeText.Value = _Volume.ToString(System.Globalization.CultureInfo.InvariantCulture);
             _PopSize.AppendChild(_PopSizeText);
 
             XmlNode _UseSourceColor = _Doc.CreateNode(XmlNodeType.Element, "UseSourceColor", "");
@@ -49,8 +49,8 @@ namespace ElroMex.Plugins.Ant
         }
         /// <summary>
         /// Unknown elements are skipped, and missing ones keep their current values. An element
-        /// without a text child throws. Numbers are parsed with the current culture, as
-        /// SaveConfiguration writes them.
+        /// without a text child throws. Numbers are written with a decimal point whatever the
+        /// culture, and read with a point or a comma, as files saved before have it.
         /// </summary>
         public void LoadConfiguration(XmlNode _Node)
         {
@@ -59,10 +59,10 @@ namespace ElroMex.Plugins.Ant
                 switch (_tmpNode.Name)
                 {
                     case "MinimumFinishTime":
-                        _TimeFrom = Convert.ToDouble(_tmpNode.ChildNodes.Item(0).Value);
+                        _TimeFrom = Convert.ToDouble(_tmpNode.ChildNodes.Item(0).Value.Replace(',', '.'), System.Globalization.CultureInfo.InvariantCulture);
                         break;
                     case "PopulationSize":
-                        _Volume = Convert.ToDouble(_tmpNode.ChildNodes.Item(0).Value);
+                        _Volume = Convert.ToDouble(_tmpNode.ChildNodes.Item(0).Value.Replace(',', '.'), System.Globalization.CultureInfo.InvariantCulture);
                         break;
                     case "UseSourceColor":
                         _InterpolateColors = Convert.ToBoolean(_tmpNode.ChildNodes.Item(0).Value);
@@ -275,6 +275,7 @@ namespace ElroMex.Plugins.Ant
 
             _GS.Dispose();
             _GOriginalDstCopy.Dispose();
+            _GFrameBuffer.Dispose();
         }
         public void Update(double _T) { }
         /// <summary>
@@ -360,6 +361,8 @@ namespace ElroMex.Plugins.Ant
             _GFrameBuffer.DrawImage(_CachedDstOriginal, new Rectangle(0, 0, _FrameBuffer.Width, _FrameBuffer.Height),
                 0, 0, _CachedDstOriginal.Width, _CachedDstOriginal.Height, GraphicsUnit.Pixel, _ImgAttr);
             _GFrameBuffer.Dispose();
+            _GD.Dispose();
+            _ImgAttr.Dispose();
         }
         /// <summary>
         /// Fields are nulled after disposal, so a second call does nothing.

@@ -51,7 +51,7 @@ namespace ElroMex.Plugins.Blur {
 		public void SaveConfiguration(System.Xml.XmlDocument _Doc, System.Xml.XmlNode _Add) {
 			XmlNode node = _Doc.CreateNode("element", "BlurRadius", "");
 			XmlNode text = _Doc.CreateNode("text", "BlurRadius", "");
-			text.Value = _MaxBlurPercent.ToString();
+			text.Value = _MaxBlurPercent.ToString(System.Globalization.CultureInfo.InvariantCulture);
 			node.AppendChild(text);
 			_Add.AppendChild(node);
 		}
@@ -60,7 +60,8 @@ namespace ElroMex.Plugins.Blur {
 			foreach (XmlNode node in _Node.ChildNodes) {
 				switch (node.Name) {
 					case "BlurRadius":
-						_MaxBlurPercent = Convert.ToDouble(node.ChildNodes.Item(0).Value);
+						// A decimal comma, as older files have it, reads the same as a point.
+						_MaxBlurPercent = Convert.ToDouble(node.ChildNodes.Item(0).Value.Replace(',', '.'), System.Globalization.CultureInfo.InvariantCulture);
 						break;
 				}
 			}
@@ -654,6 +655,7 @@ namespace ElroMex.Plugins.Blur {
 			if (gs != null)
 				gs.Dispose();
 			g.Dispose();
+			att.Dispose();
 		}
 
 		/// <summary>

@@ -247,10 +247,11 @@ namespace ElroMex.Plugins.Glass
           refraction = (float)Interpolator.Linear(0.0, 1.0 / 15.0 / 2.0, Math.Sqrt(_Alpha * 2));
         else
           refraction = (float)Interpolator.Linear(1.0 / 15.0 / 2.0, 0, Math.Sqrt((_Alpha - 0.5) * 2));
-        // A negative _sub means Update has not run yet, so a map is built directly for this frame.
+        // A negative _sub means Update has not run yet, so a map is built directly for this frame,
+        // on the same time base and noise scale as Update's maps.
         if (_sub < 0)
         {
-          _BuildHeightMap((float)_Alpha, 0.025f * scale, 0.025f * scale, 13.0f, _hMap, _FrameBuffer.Width, _FrameBuffer.Height);
+          _BuildHeightMap((float)_alphaLocal, 0.025f * (float)_aspect, 0.025f * (float)_aspect, 13.0f, _hMap, _FrameBuffer.Width, _FrameBuffer.Height);
           GFX.DrawImageUnscaled(_ApplyHeightMap(refraction, _hMap, _FrameBuffer), 0, 0);
         }
         else
@@ -264,6 +265,7 @@ namespace ElroMex.Plugins.Glass
           _sub++;
         }
         GFX.Dispose();
+        IA.Dispose();
       }
       public void End()
       {

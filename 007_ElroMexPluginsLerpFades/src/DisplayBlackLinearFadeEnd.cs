@@ -100,6 +100,7 @@ namespace ElroMex.Plugins.LerpFades
             g.CompositingMode = CompositingMode.SourceOver;
             g.DrawImage(_CachedSrc, new Rectangle(0, 0, _FrameBuffer.Width, _FrameBuffer.Height), 0, 0, _FrameBuffer.Width, _FrameBuffer.Height, GraphicsUnit.Pixel, attributes);
             g.Dispose();
+            attributes.Dispose();
 
         }
         /// <summary>

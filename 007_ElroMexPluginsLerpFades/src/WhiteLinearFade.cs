@@ -125,6 +125,7 @@ namespace ElroMex.Plugins.LerpFades
 
 
             g.Dispose();
+            attributes.Dispose();
 
         }
         /// <summary>

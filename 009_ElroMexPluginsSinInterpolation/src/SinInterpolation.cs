@@ -147,6 +147,7 @@ namespace ElroMex.Plugins.SinInterpolation
 					g.DrawImage(this._CachedDst,new Rectangle(0,0,_FrameBuffer.Width,_FrameBuffer.Height),0,0,_FrameBuffer.Width,_FrameBuffer.Height,GraphicsUnit.Pixel,ia);
 
 					g.Dispose();
+					ia.Dispose();
 		}
 
 		public void End()

@@ -98,7 +98,7 @@ namespace ElroMex.Plugins.Wipes
     {
       XmlNode _Node = _Doc.CreateNode(XmlNodeType.Element, "SoftEdgeRadius", "");
       XmlNode _Value = _Doc.CreateNode(XmlNodeType.Text, "SoftEdgeRadius", "");
-      _Value.Value = _Radius.ToString();
+      _Value.Value = _Radius.ToString(System.Globalization.CultureInfo.InvariantCulture);
 
       _Node.AppendChild(_Value);
       _Add.AppendChild(_Node);
@@ -117,7 +117,8 @@ namespace ElroMex.Plugins.Wipes
         {
 
           case "SoftEdgeRadius":
-            _Radius = Convert.ToDouble(_Child.ChildNodes.Item(0).Value);
+            // A decimal comma, as older files have it, reads the same as a point.
+            _Radius = Convert.ToDouble(_Child.ChildNodes.Item(0).Value.Replace(',', '.'), System.Globalization.CultureInfo.InvariantCulture);
             break;
         }
       }
@@ -218,7 +219,7 @@ namespace ElroMex.Plugins.Wipes
 
       // Clipped bands start and end partway along the curve, so the fade profile stays the same
       // when the band is only partly on screen.
-      Double _Min = QUASALIX.Math.Numeric.Interpolation.Interpolator.Calibration.Sin((_From - _HardEdgeFirst) / (Double)(_To - _From));
+      Double _Min = QUASALIX.Math.Numeric.Interpolation.Interpolator.Calibration.Sin((_HardEdgeFirst - _From) / (Double)(_To - _From));
       Double _Max = QUASALIX.Math.Numeric.Interpolation.Interpolator.Calibration.Sin(1.0 - (_To - _HardEdgeLast) / (Double)(_To - _From));
 
       // libgdiplus writes a partly locked rectangle back to the wrong pixels, so the whole bitmap is

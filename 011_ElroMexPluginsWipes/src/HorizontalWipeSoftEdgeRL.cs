@@ -49,7 +49,7 @@ namespace ElroMex.Plugins.Wipes
         {
             XmlNode _Ne = (XmlNode)_Doc.CreateNode(XmlNodeType.Element, "SoftEdgeRadius", "");
             XmlNode _Vl = (XmlNode)_Doc.CreateNode(XmlNodeType.Text, "SoftEdgeRadius", "");
-            _Vl.Value = _Radius.ToString();
+            _Vl.Value = _Radius.ToString(System.Globalization.CultureInfo.InvariantCulture);
             _Ne.AppendChild(_Vl);
             _Add.AppendChild(_Ne);
         } // SaveConfiguration
@@ -62,9 +62,9 @@ namespace ElroMex.Plugins.Wipes
                 switch (_n.Name)
                 {
                     case "SoftEdgeRadius":
-                        // The text child holds the value written by SaveConfiguration, parsed with
-                        // the current culture.
-                        _Radius = Convert.ToDouble(_n.ChildNodes.Item(0).Value);
+                        // The text child holds the value written by SaveConfiguration; a decimal
+                        // comma, as older files have it, reads the same as a point.
+                        _Radius = Convert.ToDouble(_n.ChildNodes.Item(0).Value.Replace(',', '.'), System.Globalization.CultureInfo.InvariantCulture);
                         break;
                 }
             }
@@ -157,7 +157,7 @@ namespace ElroMex.Plugins.Wipes
 
             // Easing at the clipped ends keeps the curve continuous when the band is partly off
             // the frame.
-            double _l = Interpolator.Calibration.Sin((_From - _B) / (double)(_To - _From));
+            double _l = Interpolator.Calibration.Sin((_B - _From) / (double)(_To - _From));
             double _r = Interpolator.Calibration.Sin(1.0 - (_To - _R) / (double)(_To - _From));
 
             // libgdiplus writes a partly locked rectangle back to the wrong pixels, so the whole bitmap is

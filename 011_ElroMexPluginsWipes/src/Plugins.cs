@@ -401,8 +401,8 @@ namespace ElroMex.Plugins.Wipes
       XmlNode Element = _Doc.CreateNode(XmlNodeType.Element, "SoftEdgeRadius", "");
       XmlNode Content = _Doc.CreateNode(XmlNodeType.Text, "SoftEdgeRadius", "");
 
-      // Written with the current culture; LoadConfiguration reads it back the same way.
-      Content.Value = _Radius.ToString();
+      // Written with a decimal point whatever the culture; LoadConfiguration reads it back.
+      Content.Value = _Radius.ToString(System.Globalization.CultureInfo.InvariantCulture);
       Element.AppendChild(Content);
       _Add.AppendChild(Element);
     }
@@ -415,10 +415,9 @@ namespace ElroMex.Plugins.Wipes
         {
           case "SoftEdgeRadius":
             {
-              // Reads the first child's text. Parsing uses the current culture, the same as
-              // ToString in SaveConfiguration, so settings saved under one decimal separator may
-              // not load under another.
-              _Radius = Convert.ToDouble(Node.ChildNodes.Item(0).Value);
+              // Reads the first child's text, with a decimal point or, as older files have it,
+              // a comma, whatever the culture.
+              _Radius = Convert.ToDouble(Node.ChildNodes.Item(0).Value.Replace(',', '.'), System.Globalization.CultureInfo.InvariantCulture);
             }
             break;
         }
@@ -505,7 +504,7 @@ namespace ElroMex.Plugins.Wipes
       // been at the first and last visible rows, so the soft edge keeps its shape as it enters or
       // leaves the frame. For example, _From = -20, _To = 80, From = 0 gives a start of 20 / 100 =
       // 0.2 of the way along the band.
-      double Calib0 = Interpolator.Calibration.Sin((double)(_From - From) / (_To - _From));
+      double Calib0 = Interpolator.Calibration.Sin((double)(From - _From) / (_To - _From));
       double Calib1 = Interpolator.Calibration.Sin(
         1.0 - ((double)(_To - To) / (_To - _From)));
 

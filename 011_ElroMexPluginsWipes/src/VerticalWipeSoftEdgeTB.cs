@@ -50,7 +50,7 @@ namespace ElroMex.Plugins.Wipes
         {
             XmlNode _Ne = (XmlNode)_Doc.CreateNode(XmlNodeType.Element, "SoftEdgeRadius", "");
             XmlNode _Vl = (XmlNode)_Doc.CreateNode(XmlNodeType.Text, "SoftEdgeRadius", "");
-            _Vl.Value = _Radius.ToString();
+            _Vl.Value = _Radius.ToString(System.Globalization.CultureInfo.InvariantCulture);
             _Ne.AppendChild(_Vl);
             _Add.AppendChild(_Ne);
         } // SaveConfiguration
@@ -63,7 +63,8 @@ namespace ElroMex.Plugins.Wipes
                 switch (_n.Name)
                 {
                     case "SoftEdgeRadius":
-                        _Radius = Convert.ToDouble(_n.ChildNodes.Item(0).Value);
+                        // A decimal comma, as older files have it, reads the same as a point.
+                        _Radius = Convert.ToDouble(_n.ChildNodes.Item(0).Value.Replace(',', '.'), System.Globalization.CultureInfo.InvariantCulture);
                         break;
                 }
             }
@@ -160,7 +161,7 @@ namespace ElroMex.Plugins.Wipes
 
             // _l and _r are the eased positions at the clipped ends, so a band hanging off the top
             // or bottom of the frame still continues its curve instead of restarting at 0 and 1.
-            double _l = Interpolator.Calibration.Sin((_From - _B) / (double)(_To - _From));
+            double _l = Interpolator.Calibration.Sin((_B - _From) / (double)(_To - _From));
             double _r = Interpolator.Calibration.Sin(1.0 - (_To - _F) / (double)(_To - _From));
 
             // libgdiplus writes a partly locked rectangle back to the wrong pixels, so the whole bitmap is
