@@ -978,7 +978,13 @@ namespace ElroMex.Forms
                                                     // slide is appended to the end of the tape. A picture
                                                     // that can't be read leaves its slide without one.
                                                     Bitmap picture = null;
-                                                    try { picture = new Bitmap(_Path); } catch { }
+                                                    try
+                                                    {
+                                                        picture = new Bitmap(_Path);
+                                                    }
+                                                    catch
+                                                    {
+                                                    }
                                                     projectTape.SetSlide(j, picture);
                                                     projectTape.TurnToThumbnail(j);
                                                     projectTape.SetSlideTag(j, _slide);
