@@ -17,7 +17,7 @@ namespace ElroMex.Tests
     static class ProgramDriver
     {
         public static readonly string OutputFolder = Path.GetFullPath(Path.Combine(
-            Path.GetDirectoryName(new Uri(typeof(ProgramDriver).Assembly.CodeBase).LocalPath), "..", "..", "..", "003_ElroMex", "bin", "Debug"));
+            Path.GetDirectoryName(new Uri(typeof(ProgramDriver).Assembly.CodeBase).LocalPath), "..", "..", "..", "ElroMex", "bin", "Debug"));
 
         public static FormGeneral Start()
         {
