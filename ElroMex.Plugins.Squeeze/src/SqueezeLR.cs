@@ -70,16 +70,15 @@ namespace ElroMex.Plugins.Squeeze
 			// band of any width.
 			_CachedSrc=new Bitmap(_FrameBuffer);
 			_CachedDst=new Bitmap(_FrameBuffer);
-			// Dst_G writes to _CachedSrc and Src_G to _CachedDst, despite the crossed names.
-			using(Graphics Dst_G=Graphics.FromImage(_CachedSrc),Src_G=Graphics.FromImage(_CachedDst))
+			using(Graphics Src_G=Graphics.FromImage(_CachedSrc),Dst_G=Graphics.FromImage(_CachedDst))
 			{
-				Dst_G.CompositingQuality=Src_G.CompositingQuality=System.Drawing.Drawing2D.CompositingQuality.HighQuality;
-				Dst_G.InterpolationMode=Src_G.InterpolationMode=System.Drawing.Drawing2D.InterpolationMode.HighQualityBicubic;
+				Src_G.CompositingQuality=Dst_G.CompositingQuality=System.Drawing.Drawing2D.CompositingQuality.HighQuality;
+				Src_G.InterpolationMode=Dst_G.InterpolationMode=System.Drawing.Drawing2D.InterpolationMode.HighQualityBicubic;
 				// Clearing first keeps the bars around each packed picture black.
-				Dst_G.Clear(Color.Black);
 				Src_G.Clear(Color.Black);
-				Dst_G.DrawImage(_Src,SrcRectangle,new Rectangle(0,0,_Src.Width,_Src.Height),GraphicsUnit.Pixel);
-				Src_G.DrawImage(_Dst,DstRectangle,new Rectangle(0,0,_Dst.Width,_Dst.Height),GraphicsUnit.Pixel);
+				Dst_G.Clear(Color.Black);
+				Src_G.DrawImage(_Src,SrcRectangle,new Rectangle(0,0,_Src.Width,_Src.Height),GraphicsUnit.Pixel);
+				Dst_G.DrawImage(_Dst,DstRectangle,new Rectangle(0,0,_Dst.Width,_Dst.Height),GraphicsUnit.Pixel);
 			}
 		}
 		public void Update(double _T)

@@ -70,17 +70,16 @@ namespace ElroMex.Plugins.Squeeze
 			// full frame.
 			_CachedSrc=new Bitmap(_FrameBuffer);
 			_CachedDst=new Bitmap(_FrameBuffer);
-			// The writer names are crossed: Dst_G fills _CachedSrc and Src_G fills _CachedDst.
-			using(Graphics Dst_G=Graphics.FromImage(_CachedSrc),Src_G=Graphics.FromImage(_CachedDst))
+			using(Graphics Src_G=Graphics.FromImage(_CachedSrc),Dst_G=Graphics.FromImage(_CachedDst))
 			{
-				Dst_G.CompositingQuality=Src_G.CompositingQuality=System.Drawing.Drawing2D.CompositingQuality.HighQuality;
-				Dst_G.InterpolationMode=Src_G.InterpolationMode=System.Drawing.Drawing2D.InterpolationMode.HighQualityBicubic;
+				Src_G.CompositingQuality=Dst_G.CompositingQuality=System.Drawing.Drawing2D.CompositingQuality.HighQuality;
+				Src_G.InterpolationMode=Dst_G.InterpolationMode=System.Drawing.Drawing2D.InterpolationMode.HighQualityBicubic;
 				// The black fill stays visible as bars wherever a picture's packed rectangle is
 				// smaller than the frame.
-				Dst_G.Clear(Color.Black);
 				Src_G.Clear(Color.Black);
-				Dst_G.DrawImage(_Src,SrcRectangle,new Rectangle(0,0,_Src.Width,_Src.Height),GraphicsUnit.Pixel);
-				Src_G.DrawImage(_Dst,DstRectangle,new Rectangle(0,0,_Dst.Width,_Dst.Height),GraphicsUnit.Pixel);
+				Dst_G.Clear(Color.Black);
+				Src_G.DrawImage(_Src,SrcRectangle,new Rectangle(0,0,_Src.Width,_Src.Height),GraphicsUnit.Pixel);
+				Dst_G.DrawImage(_Dst,DstRectangle,new Rectangle(0,0,_Dst.Width,_Dst.Height),GraphicsUnit.Pixel);
 			}
 		}
 		public void Update(double _T)

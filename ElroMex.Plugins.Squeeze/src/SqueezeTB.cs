@@ -70,18 +70,16 @@ namespace ElroMex.Plugins.Squeeze
 			// each whole cache into a band without rescaling the inputs again.
 			_CachedSrc=new Bitmap(_FrameBuffer);
 			_CachedDst=new Bitmap(_FrameBuffer);
-			// Dst_G draws into _CachedSrc and Src_G into _CachedDst. The names are crossed, but
-			// each picture still lands in its own cache.
-			using(Graphics Dst_G=Graphics.FromImage(_CachedSrc),Src_G=Graphics.FromImage(_CachedDst))
+			using(Graphics Src_G=Graphics.FromImage(_CachedSrc),Dst_G=Graphics.FromImage(_CachedDst))
 			{
-				Dst_G.CompositingQuality=Src_G.CompositingQuality=System.Drawing.Drawing2D.CompositingQuality.HighQuality;
-				Dst_G.InterpolationMode=Src_G.InterpolationMode=System.Drawing.Drawing2D.InterpolationMode.HighQualityBicubic;
+				Src_G.CompositingQuality=Dst_G.CompositingQuality=System.Drawing.Drawing2D.CompositingQuality.HighQuality;
+				Src_G.InterpolationMode=Dst_G.InterpolationMode=System.Drawing.Drawing2D.InterpolationMode.HighQualityBicubic;
 				// Clearing to black before drawing means any area that the packed rectangle does
 				// not cover stays black and does not keep old frame pixels.
-				Dst_G.Clear(Color.Black);
 				Src_G.Clear(Color.Black);
-				Dst_G.DrawImage(_Src,SrcRectangle,new Rectangle(0,0,_Src.Width,_Src.Height),GraphicsUnit.Pixel);
-				Src_G.DrawImage(_Dst,DstRectangle,new Rectangle(0,0,_Dst.Width,_Dst.Height),GraphicsUnit.Pixel);
+				Dst_G.Clear(Color.Black);
+				Src_G.DrawImage(_Src,SrcRectangle,new Rectangle(0,0,_Src.Width,_Src.Height),GraphicsUnit.Pixel);
+				Dst_G.DrawImage(_Dst,DstRectangle,new Rectangle(0,0,_Dst.Width,_Dst.Height),GraphicsUnit.Pixel);
 			}
 		}
 		public void Update(double _T)
