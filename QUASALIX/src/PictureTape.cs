@@ -149,39 +149,39 @@ namespace QUASALIX.Controls {
 
         [Category("Tape.Frame")]
         public int FrameWidth {
-            get { return tapeSlideWidth; }
+            get { return frameWidth; }
             set {
                 // Zero and negative values are ignored, because the slot pitch is used as the
                 // scroll step and the hit-test stride. Recalculate still runs either way.
-                if (value > 0) tapeSlideWidth = value;
+                if (value > 0) frameWidth = value;
                 Recalculate();
             }
         }
 
         [Category("Tape.Frame")]
         public int FrameHeight {
-            get { return tapeSlideHeight; }
+            get { return frameHeight; }
             set {
                 // Zero and negative values are ignored for the same reason as FrameWidth.
-                if (value > 0) tapeSlideHeight = value;
+                if (value > 0) frameHeight = value;
                 Recalculate();
             }
         }
 
         [Category("Tape.Slide")]
         public int SlideWidth {
-            get { return tapeWidth; }
+            get { return slideWidth; }
             set {
-                tapeWidth = value;
+                slideWidth = value;
                 Refresh();
             }
         }
 
         [Category("Tape.Slide")]
         public int SlideHeight {
-            get { return tapeHeight; }
+            get { return slideHeight; }
             set {
-                tapeHeight = value;
+                slideHeight = value;
                 Refresh();
             }
         }
@@ -654,20 +654,20 @@ namespace QUASALIX.Controls {
 
                             // The scroll bar is enabled only when the strip is wider than the
                             // control. The strip includes the trailing empty slot.
-                            if (this.Width < (tapeSlideWidth * data.Factory.Sliders.Count)) {
+                            if (this.Width < (frameWidth * data.Factory.Sliders.Count)) {
                                 hScrollBar.Enabled = true;
 
                                 // 1 for zero image
                                 // the last one value for large change
-                                hScrollBar.Maximum = (tapeSlideWidth * data.Factory.Sliders.Count) + 1
+                                hScrollBar.Maximum = (frameWidth * data.Factory.Sliders.Count) + 1
                                                      + hScrollBar.LargeChange;
 
                                 data.Display.Offset = hScrollBar.Value;
 
                                 // The offset is clamped to the strip length, which is 550 in the
                                 // example above.
-                                if (data.Display.Offset > (tapeSlideWidth * data.Factory.Sliders.Count))
-                                    data.Display.Offset = (tapeSlideWidth * data.Factory.Sliders.Count);
+                                if (data.Display.Offset > (frameWidth * data.Factory.Sliders.Count))
+                                    data.Display.Offset = (frameWidth * data.Factory.Sliders.Count);
                             }
                             else {
                                 hScrollBar.Enabled = false;
@@ -688,16 +688,16 @@ namespace QUASALIX.Controls {
                             // This follows the same rule as the horizontal case. For example, 4
                             // slots with a pitch of 85 give 340 as the strip length and a Maximum
                             // of 340 + LargeChange + 1.
-                            if (this.Height < (tapeSlideHeight * data.Factory.Sliders.Count)) {
+                            if (this.Height < (frameHeight * data.Factory.Sliders.Count)) {
                                 vScrollBar.Enabled = true;
 
-                                vScrollBar.Maximum = (tapeSlideHeight * data.Factory.Sliders.Count)
+                                vScrollBar.Maximum = (frameHeight * data.Factory.Sliders.Count)
                                                      + vScrollBar.LargeChange + 1;
 
                                 data.Display.Offset = vScrollBar.Value;
 
-                                if (data.Display.Offset > (tapeSlideHeight * data.Factory.Sliders.Count))
-                                    data.Display.Offset = (tapeSlideHeight * data.Factory.Sliders.Count);
+                                if (data.Display.Offset > (frameHeight * data.Factory.Sliders.Count))
+                                    data.Display.Offset = (frameHeight * data.Factory.Sliders.Count);
                             }
                             else {
                                 vScrollBar.Enabled = false;
@@ -779,12 +779,12 @@ namespace QUASALIX.Controls {
                     // The scroll offset moves the whole strip. Scrolling is applied here and in
                     // _FindFrame, and nowhere else.
                     tapeHOrigin -= data.Display.Offset;
-                    __H = tapeSlideWidth;
+                    __H = frameWidth;
                     break;
 
                 case _TapeType.Vertical:
                     tapeVOrigin -= data.Display.Offset;
-                    __V = tapeSlideHeight;
+                    __V = frameHeight;
                     break;
             }
 
@@ -826,7 +826,7 @@ namespace QUASALIX.Controls {
                     if (cur.Value.condidate != null)
                         _G.DrawImage(
                             cur.Value.condidate,
-                            pack(new Rectangle(tapeHOrigin, tapeVOrigin, tapeWidth, tapeHeight), cur.Value.condidate),
+                            pack(new Rectangle(tapeHOrigin, tapeVOrigin, slideWidth, slideHeight), cur.Value.condidate),
                             new Rectangle(0, 0, cur.Value.condidate.Width, cur.Value.condidate.Height),
                             GraphicsUnit.Pixel
                         );
@@ -834,14 +834,14 @@ namespace QUASALIX.Controls {
                         if (imageIndex == selectedImageIndex)
                             _G.DrawImage(
                                 cur.Value.image,
-                                pack(new Rectangle(tapeHOrigin, tapeVOrigin, tapeWidth, tapeHeight), cur.Value.image),
+                                pack(new Rectangle(tapeHOrigin, tapeVOrigin, slideWidth, slideHeight), cur.Value.image),
                                 new Rectangle(0, 0, cur.Value.image.Width, cur.Value.image.Height),
                                 GraphicsUnit.Pixel
                             );
                         else
                             _G.DrawImage(
                                 cur.Value.image,
-                                pack(new Rectangle(tapeHOrigin, tapeVOrigin, tapeWidth, tapeHeight), cur.Value.image),
+                                pack(new Rectangle(tapeHOrigin, tapeVOrigin, slideWidth, slideHeight), cur.Value.image),
                                 0, 0,
                                 cur.Value.image.Width, cur.Value.image.Height,
                                 GraphicsUnit.Pixel,
@@ -852,10 +852,10 @@ namespace QUASALIX.Controls {
                     // The selected slot always gets its frame, even when ShowPictureFrame is
                     // false.
                     if (imageIndex == selectedImageIndex) {
-                        _G.DrawRectangle(borders_selected, tapeHOrigin, tapeVOrigin, tapeWidth, tapeHeight);
+                        _G.DrawRectangle(borders_selected, tapeHOrigin, tapeVOrigin, slideWidth, slideHeight);
                     }
                     else if (showBorder) {
-                        _G.DrawRectangle(borders, tapeHOrigin, tapeVOrigin, tapeWidth, tapeHeight);
+                        _G.DrawRectangle(borders, tapeHOrigin, tapeVOrigin, slideWidth, slideHeight);
                     }
                 }
                 
@@ -1077,10 +1077,10 @@ namespace QUASALIX.Controls {
         private bool useScrolling;
         private int tapeHorizontalBorder;
         private int tapeVerticalBorder;
-        private int tapeWidth;
-        private int tapeHeight;
-        private int tapeSlideWidth;
-        private int tapeSlideHeight;
+        private int slideWidth;
+        private int slideHeight;
+        private int frameWidth;
+        private int frameHeight;
 
         private bool showBorder;
 
