@@ -19,7 +19,7 @@ namespace ElroMex.Plugins.Ant
         Bitmap _CachedSrc, _CachedDstOriginal;
         Bitmap _CachedDst;
         Point[] _AntColonySrc, _AntColonyDst;
-        Color[] _AntColonyColors, _AntColonyColorsDst;
+        Color[] _AntColonyColors, _AntColonyColorsSrc;
         Double[] _Times;
         Random _rnd = new Random(~(int)DateTime.Now.Ticks);
         double _Volume = 0.3;
@@ -141,11 +141,11 @@ namespace ElroMex.Plugins.Ant
         static Color _BlendColors(double _alpha, Color _From, Color _To)
         {
             byte _cAlpha = (byte)Math.Round(_alpha * 255.0, 0, MidpointRounding.AwayFromZero);
-            byte _cAR = _blendValues(_From.A, _To.A, _cAlpha);
+            byte _cA = _blendValues(_From.A, _To.A, _cAlpha);
             byte _cR = _blendValues(_From.R, _To.R, _cAlpha);
-            byte _cAG = _blendValues(_From.G, _To.G, _cAlpha);
-            byte _cAB = _blendValues(_From.B, _To.B, _cAlpha);
-            return Color.FromArgb(_cAR, _cR, _cAG, _cAB);
+            byte _cG = _blendValues(_From.G, _To.G, _cAlpha);
+            byte _cB = _blendValues(_From.B, _To.B, _cAlpha);
+            return Color.FromArgb(_cA, _cR, _cG, _cB);
         }
         public void Begin(double _CrossingTime, Bitmap _Src, Bitmap _Dst, Bitmap _FrameBuffer)
         {
@@ -235,7 +235,7 @@ namespace ElroMex.Plugins.Ant
             // def src colors
             if (_InterpolateColors)
             {
-                _AntColonyColorsDst = new Color[_CachedDst.Width * _CachedDst.Height];
+                _AntColonyColorsSrc = new Color[_CachedDst.Width * _CachedDst.Height];
 
                 _bmpdata = _CachedDst.LockBits(new Rectangle(0, 0, _CachedDst.Width, _CachedDst.Height),
                                                ImageLockMode.ReadWrite, PixelFormat.Format32bppArgb);
@@ -252,7 +252,7 @@ namespace ElroMex.Plugins.Ant
                             // colour under where each ant begins. Index order matches the first
                             // pass.
                             int* _Pix = ((int*)_bmpdata.Scan0.ToPointer()) + (_Stride * _AntColonySrc[_Count].Y) + _AntColonySrc[_Count].X;
-                            _AntColonyColorsDst[_Count] = Color.FromArgb(*_Pix);
+                            _AntColonyColorsSrc[_Count] = Color.FromArgb(*_Pix);
                             _Count++;
                             _Pix++;
                         }
@@ -286,14 +286,11 @@ namespace ElroMex.Plugins.Ant
         public void Proccess(double _Alpha, Bitmap _Src, Bitmap _Dst, Bitmap _FrameBuffer)
         {
             Graphics _GFrameBuffer = Graphics.FromImage(_FrameBuffer);
-            Graphics _GD = Graphics.FromImage(_CachedDst);
 
             int xTmp, yTmp;
             ColorMatrix _ClrXForm = new ColorMatrix();
             ImageAttributes _ImgAttr = new ImageAttributes();
 
-            // alpha
-            double _a = _Alpha;
             // Opacity of the full-size destination overlay, rising late: 0.5 gives 0.0625, 0.9
             // gives about 0.66.
             double _Temperature = _Alpha * _Alpha * _Alpha * _Alpha;
@@ -316,7 +313,7 @@ namespace ElroMex.Plugins.Ant
                 {
                     // Per-ant progress. It reaches 1 once _Alpha hits this ant's finish time and
                     // stays there, so early finishers hold still.
-                    _alpha = Math.Min(1, _a / _Times[i]);
+                    _alpha = Math.Min(1, _Alpha / _Times[i]);
                     // Easing curve with kg(0) = 0, kg(1) = 1 and zero slope at 1, rising steadily
                     // in between (kg(0.5) = 0.7). Because kg stays in 0..1, each position lies
                     // between start and target, which keeps the pixel pointer below inside the
@@ -332,7 +329,7 @@ namespace ElroMex.Plugins.Ant
                     if (!_InterpolateColors) 
                         _cBlend = _AntColonyColors[i];
                     else
-                        _cBlend = _BlendColors(_alpha, _AntColonyColorsDst[i], _AntColonyColors[i]);
+                        _cBlend = _BlendColors(_alpha, _AntColonyColorsSrc[i], _AntColonyColors[i]);
 
                     // Ant weight and stored alpha. It is 1 at start and finish and 0.5 mid-flight:
                     // alpha 0.5 gives 1 - 0.5 = 0.5, stored as alpha byte 127. Moving ants
@@ -361,7 +358,6 @@ namespace ElroMex.Plugins.Ant
             _GFrameBuffer.DrawImage(_CachedDstOriginal, new Rectangle(0, 0, _FrameBuffer.Width, _FrameBuffer.Height),
                 0, 0, _CachedDstOriginal.Width, _CachedDstOriginal.Height, GraphicsUnit.Pixel, _ImgAttr);
             _GFrameBuffer.Dispose();
-            _GD.Dispose();
             _ImgAttr.Dispose();
         }
         /// <summary>
