@@ -179,7 +179,7 @@ namespace ElroMex.Plugins.Blur {
 					for (int x = 0; x < kernel.Center; ++x) {
 						for (int i = 0; i < 3; ++i) SummRGB[i] = 0;
 
-						int Div = 0, _Start = 0, _Off = kernel.Center - x, _End = (x + kernel.Center);
+						int Div = 0, _Start = 0, _End = (x + kernel.Center);
 
 						int* offset_temp_read_ptr = (int*)(temp_read_ptr);
 
@@ -195,13 +195,12 @@ namespace ElroMex.Plugins.Blur {
 							SummRGB[2] += ((Pixel & 0x000000FF));
 
 							offset_temp_read_ptr++;
-							_Off++;
 						}
 
 						(*temp_write_ptr0) = (byte)(SummRGB[0] / Div);
 						(*(temp_write_ptr0 + 1)) = (byte)(SummRGB[1] / Div);
 						(*(temp_write_ptr0 + 2)) = (byte)(SummRGB[2] / Div);
-						(*(temp_write_ptr0 + 3)) = (byte)(*(temp_read_ptr0 + 3));
+						(*(temp_write_ptr0 + 3)) = *(temp_read_ptr0 + 3);
 
 						temp_read_ptr0 += 4;
 						temp_write_ptr0 += 4;
@@ -212,10 +211,10 @@ namespace ElroMex.Plugins.Blur {
 					for (int x = kernel.Center; x < temp_bitmap_data.Width - kernel.Center; ++x) {
 						for (int i = 0; i < 3; ++i) SummRGB[i] = 0;
 
-						int Div = 0, _Start = 0, _Off = 0;
+						int Div = 0, _Start = 0;
 
-						_Start = x - kernel.Center; _Off = kernel.Center - x;
-						int* offset_temp_read_ptr = (int*)((int*)temp_read_ptr + _Start);
+						_Start = x - kernel.Center;
+						int* offset_temp_read_ptr = (int*)temp_read_ptr + _Start;
 
 						for (int x1 = _Start; x1 < (x + kernel.Center); ++x1) {
 							int Pixel = *(offset_temp_read_ptr);
@@ -226,13 +225,12 @@ namespace ElroMex.Plugins.Blur {
 							SummRGB[2] += ((Pixel & 0x000000FF));
 
 							offset_temp_read_ptr++;
-							_Off++;
 						}
 
 						(*temp_write_ptr0) = (byte)(SummRGB[0] / Div);
 						(*(temp_write_ptr0 + 1)) = (byte)(SummRGB[1] / Div);
 						(*(temp_write_ptr0 + 2)) = (byte)(SummRGB[2] / Div);
-						(*(temp_write_ptr0 + 3)) = (byte)(*(temp_read_ptr0 + 3));
+						(*(temp_write_ptr0 + 3)) = *(temp_read_ptr0 + 3);
 
 						temp_read_ptr0 += 4;
 						temp_write_ptr0 += 4;
@@ -242,10 +240,10 @@ namespace ElroMex.Plugins.Blur {
 					x < temp_bitmap_data.Width; ++x) {
 						for (int i = 0; i < 3; ++i) SummRGB[i] = 0;
 
-						int Div = 0, _Start = 0, _Off = 0;
+						int Div = 0, _Start = 0;
 
-						_Start = x - kernel.Center; _Off = kernel.Center - x;
-						int* offset_temp_read_ptr = (int*)((int*)temp_read_ptr + _Start);
+						_Start = x - kernel.Center;
+						int* offset_temp_read_ptr = (int*)temp_read_ptr + _Start;
 
 						for (int x1 = _Start; x1 < temp_bitmap_data.Width; ++x1) {
 							int Pixel = *(offset_temp_read_ptr);
@@ -256,13 +254,12 @@ namespace ElroMex.Plugins.Blur {
 							SummRGB[2] += ((Pixel & 0x000000FF));
 
 							offset_temp_read_ptr++;
-							_Off++;
 						}
 
 						(*temp_write_ptr0) = (byte)(SummRGB[0] / Div);
 						(*(temp_write_ptr0 + 1)) = (byte)(SummRGB[1] / Div);
 						(*(temp_write_ptr0 + 2)) = (byte)(SummRGB[2] / Div);
-						(*(temp_write_ptr0 + 3)) = (byte)(*(temp_read_ptr0 + 3));
+						(*(temp_write_ptr0 + 3)) = *(temp_read_ptr0 + 3);
 
 						temp_read_ptr0 += 4;
 						temp_write_ptr0 += 4;
@@ -303,10 +300,10 @@ namespace ElroMex.Plugins.Blur {
 					for (int x = 0; x < output_bitmap_data.Width; ++x) {
 						for (int i = 0; i < 3; ++i) SummRGBV[i] = 0;
 
-						int Div = 0, _Start = 0, _Off = 0, _End = 0;
+						int Div = 0, _Start = 0, _End = 0;
 
-						_Off = kernel.Center - y; _End = y + kernel.Center;
-						int* _Readptr = (int*)((int*)((int*)temp_bitmap_data.Scan0.ToPointer()) + x);
+						_End = y + kernel.Center;
+						int* _Readptr = (int*)temp_bitmap_data.Scan0.ToPointer() + x;
 
 						for (int y1 = _Start; y1 < _End; ++y1) {
 							int Pixel = *(_Readptr);
@@ -317,13 +314,12 @@ namespace ElroMex.Plugins.Blur {
 							SummRGBV[2] += ((Pixel & 0x000000FF));
 
 							_Readptr += temp_read_stride_;
-							_Off++;
 						}
 
 						(*temp_write_ptr10) = (byte)(SummRGBV[0] / Div);
 						(*(temp_write_ptr10 + 1)) = (byte)(SummRGBV[1] / Div);
 						(*(temp_write_ptr10 + 2)) = (byte)(SummRGBV[2] / Div);
-						(*(temp_write_ptr10 + 3)) = (byte)(*(temp_read_ptr10 + 3));
+						(*(temp_write_ptr10 + 3)) = *(temp_read_ptr10 + 3);
 
 						temp_read_ptr10 += 4;
 						temp_write_ptr10 += 4;
@@ -339,10 +335,10 @@ namespace ElroMex.Plugins.Blur {
 					for (int x = 0; x < output_bitmap_data.Width; ++x) {
 						for (int i = 0; i < 3; ++i) SummRGBV[i] = 0;
 
-						int Div = 0, _Start = 0, _Off = 0, _End = 0;
-						_Start = y - kernel.Center; _Off = kernel.Center - y; _End = y + kernel.Center;
+						int Div = 0, _Start = 0, _End = 0;
+						_Start = y - kernel.Center; _End = y + kernel.Center;
 
-						int* _Readptr = (int*)((int*)((int*)temp_bitmap_data.Scan0.ToPointer()) + x + (temp_read_stride_ * _Start));
+						int* _Readptr = (int*)temp_bitmap_data.Scan0.ToPointer() + x + (temp_read_stride_ * _Start);
 
 
 						for (int y1 = _Start; y1 < _End; ++y1) {
@@ -359,7 +355,7 @@ namespace ElroMex.Plugins.Blur {
 						(*temp_write_ptr10) = (byte)(SummRGBV[0] / Div);
 						(*(temp_write_ptr10 + 1)) = (byte)(SummRGBV[1] / Div);
 						(*(temp_write_ptr10 + 2)) = (byte)(SummRGBV[2] / Div);
-						(*(temp_write_ptr10 + 3)) = (byte)(*(temp_read_ptr10 + 3));
+						(*(temp_write_ptr10 + 3)) = *(temp_read_ptr10 + 3);
 
 						temp_read_ptr10 += 4;
 						temp_write_ptr10 += 4;
@@ -376,11 +372,11 @@ namespace ElroMex.Plugins.Blur {
 					for (int x = 0; x < output_bitmap_data.Width; ++x) {
 						for (int i = 0; i < 3; ++i) SummRGBV[i] = 0;
 
-						int Div = 0, _Start = 0, _Off = 0, _End = 0;
-						_Start = y - kernel.Center; _Off = kernel.Center - y; _End = temp_bitmap_data.Height;
+						int Div = 0, _Start = 0, _End = 0;
+						_Start = y - kernel.Center; _End = temp_bitmap_data.Height;
 
-						int* _Readptr = (int*)((int*)((int*)temp_bitmap_data.Scan0.ToPointer()) +
-						x + (temp_read_stride_ * _Start));
+						int* _Readptr = (int*)temp_bitmap_data.Scan0.ToPointer() +
+						x + (temp_read_stride_ * _Start);
 
 						for (int y1 = _Start; y1 < _End; ++y1) {
 							int Pixel = *(_Readptr);
@@ -396,7 +392,7 @@ namespace ElroMex.Plugins.Blur {
 						(*temp_write_ptr10) = (byte)(SummRGBV[0] / Div);
 						(*(temp_write_ptr10 + 1)) = (byte)(SummRGBV[1] / Div);
 						(*(temp_write_ptr10 + 2)) = (byte)(SummRGBV[2] / Div);
-						(*(temp_write_ptr10 + 3)) = (byte)(*(temp_read_ptr10 + 3));
+						(*(temp_write_ptr10 + 3)) = *(temp_read_ptr10 + 3);
 
 						temp_read_ptr10 += 4;
 						temp_write_ptr10 += 4;
