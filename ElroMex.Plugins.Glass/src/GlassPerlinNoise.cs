@@ -238,8 +238,6 @@ namespace ElroMex.Plugins.Glass
         GFX.CompositingMode = CompositingMode.SourceOver;
         GFX.DrawImage(_CachedDst, new Rectangle(0, 0, _FrameBuffer.Width, _FrameBuffer.Height), 0, 0,
           _FrameBuffer.Width, _FrameBuffer.Height, GraphicsUnit.Pixel, IA);
-        // 15 дюймов - стандарт 4:3
-        float scale = Math.Min(_FrameBuffer.Width, _FrameBuffer.Height) / 240.0f;
         // The ripple rises to a peak of 1/30 at _Alpha 0.5 and falls back to 0 by 1. The square
         // root makes both the rise and the fall steep at their start. Example: _Alpha 0.125 gives
         // sqrt(0.25) = 0.5, so 1/60.
