@@ -287,8 +287,7 @@ namespace ElroMex.Plugins.Wipes
 
       Graphics _GC = Graphics.FromImage(_FrameBuffer);
 
-      Double _RealR = _Radius;
-      Int32 _CachedR = (Int32)(_FrameBuffer.Width * _RealR);
+      Int32 _CachedR = (Int32)(_FrameBuffer.Width * _Radius);
 
       // The band travels Width + R pixels so it starts fully off the left edge and ends fully past
       // the right. Example: width 800, radius 0.1 gives R = 80; at alpha 0.5 the band's right end

@@ -47,8 +47,8 @@ namespace ElroMex.Plugins.Wipes
 
         public void SaveConfiguration(XmlDocument _Doc, XmlNode _Add)
         {
-            XmlNode _Ne = (XmlNode)_Doc.CreateNode(XmlNodeType.Element, "SoftEdgeRadius", "");
-            XmlNode _Vl = (XmlNode)_Doc.CreateNode(XmlNodeType.Text, "SoftEdgeRadius", "");
+            XmlNode _Ne = _Doc.CreateNode(XmlNodeType.Element, "SoftEdgeRadius", "");
+            XmlNode _Vl = _Doc.CreateNode(XmlNodeType.Text, "SoftEdgeRadius", "");
             _Vl.Value = _Radius.ToString(System.Globalization.CultureInfo.InvariantCulture);
             _Ne.AppendChild(_Vl);
             _Add.AppendChild(_Ne);
@@ -89,7 +89,7 @@ namespace ElroMex.Plugins.Wipes
             if (_RES == System.Windows.Forms.DialogResult.OK)
             {
                 // The cap at 100 keeps the band no wider than the frame.
-                _Radius = (double)(Math.Min(100, _ConfigBox.hScrollBarRadius.Value)) / 100.0;
+                _Radius = Math.Min(100, _ConfigBox.hScrollBarRadius.Value) / 100.0;
             }
             _ConfigBox.Dispose();
 
@@ -221,11 +221,10 @@ namespace ElroMex.Plugins.Wipes
 
             Graphics _G = Graphics.FromImage(_FrameBuffer);
 
-            double _RAD = _Radius;
             // Example: a 800-pixel frame with _Radius 0.1 gives an 80-pixel band. At _Alpha 0.25,
             // _TG is 660 and _SC is 580, so columns 660 and beyond show the new picture and 580 to
             // 659 the blend.
-            int _RADT = (int)(_FrameBuffer.Width * _RAD);
+            int _RADT = (int)(_FrameBuffer.Width * _Radius);
             
             // The position runs from the right edge (_Alpha 0) to past the left edge (_Alpha 1),
             // over the width plus the band.

@@ -571,10 +571,9 @@ namespace ElroMex.Plugins.Wipes
     {
       Graphics FrameBufferGraphics = Graphics.FromImage(_FrameBuffer);
 
-      double Radius = _Radius;
       // Soft edge height in pixels is a fraction of the frame height. For example, 600 rows at
       // radius 0.1 give 60 rows.
-      int rSeparate = (int)(_FrameBuffer.Height *Radius);
+      int rSeparate = (int)(_FrameBuffer.Height * _Radius);
       // The band's bottom edge travels over Height + rSeparate rows, so at _Alpha = 0 the whole
       // band sits below the frame and at _Alpha = 1 it has fully passed above the top. For
       // example, with 600 rows and a 60-row band, _Alpha = 0.5 gives rInflates = 330, so the band

@@ -48,8 +48,8 @@ namespace ElroMex.Plugins.Wipes
 
         public void SaveConfiguration(XmlDocument _Doc, XmlNode _Add)
         {
-            XmlNode _Ne = (XmlNode)_Doc.CreateNode(XmlNodeType.Element, "SoftEdgeRadius", "");
-            XmlNode _Vl = (XmlNode)_Doc.CreateNode(XmlNodeType.Text, "SoftEdgeRadius", "");
+            XmlNode _Ne = _Doc.CreateNode(XmlNodeType.Element, "SoftEdgeRadius", "");
+            XmlNode _Vl = _Doc.CreateNode(XmlNodeType.Text, "SoftEdgeRadius", "");
             _Vl.Value = _Radius.ToString(System.Globalization.CultureInfo.InvariantCulture);
             _Ne.AppendChild(_Vl);
             _Add.AppendChild(_Ne);
@@ -89,7 +89,7 @@ namespace ElroMex.Plugins.Wipes
             if (_RES == System.Windows.Forms.DialogResult.OK)
             {
                 // Values above 100 are capped, so the band is never taller than the whole frame.
-                _Radius = (double)(Math.Min(100, _ConfigBox.hScrollBarRadius.Value)) / 100.0;
+                _Radius = Math.Min(100, _ConfigBox.hScrollBarRadius.Value) / 100.0;
             }
             _ConfigBox.Dispose();
 
@@ -224,11 +224,10 @@ namespace ElroMex.Plugins.Wipes
 
             Graphics _G = Graphics.FromImage(_FrameBuffer);
 
-            double _RAD = _Radius;
             // Example: a 600-pixel frame with _Radius 0.1 gives a 60-pixel band. At _Alpha 0.5,
             // _TG is 330 and _SC is 270, so rows 0 to 269 show the new picture, 270 to 329 the
             // blend, and the rest the old picture.
-            int _RADT = (int)(_FrameBuffer.Height * _RAD);
+            int _RADT = (int)(_FrameBuffer.Height * _Radius);
             
             // The travel is height plus band, so the band starts fully above the frame at 0 and
             // ends fully below it at 1.
