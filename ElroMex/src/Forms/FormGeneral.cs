@@ -114,7 +114,7 @@ namespace ElroMex.Forms
                                 {
                                     // The instance is only a test that the type can be built; it
                                     // is dropped. Later lookups build their own instances.
-                                    Object o = Activator.CreateInstance(t);
+                                    Activator.CreateInstance(t);
                                 }
                                 catch
                                 {
@@ -127,7 +127,7 @@ namespace ElroMex.Forms
                             {
                                 try
                                 {
-                                    Object o = Activator.CreateInstance(t);
+                                    Activator.CreateInstance(t);
                                 }
                                 catch
                                 {
@@ -304,11 +304,9 @@ namespace ElroMex.Forms
             // order follows the sorted list. This order drives the Dock.Left layout.
             _ProjectSlides.Sort(new SlidesControlComparer());
 
-            int counter = 0;
             foreach (ImageSlide slide in _ProjectSlides)
             {
                 panelProjectCore.Controls.Add(slide);
-                counter++;
             }
         }
 
@@ -548,8 +546,6 @@ namespace ElroMex.Forms
 
                     r = _ProjectSlides.IndexOf(photo);
 
-                    photo = _ProjectSlides[r];
-
                     // Distance of the deleted slide from the end of the list, taken before
                     // removal.
                     nextSlide = _ProjectSlides.Count - 1 - r;
@@ -689,8 +685,6 @@ namespace ElroMex.Forms
             DialogResult res;
 
             RenderSetup _Setup = null;
-
-            _Setup = null;
 
             //Check project slides
             for (int i = 0; i < projectTape.ImageCount; i++)
@@ -992,10 +986,8 @@ namespace ElroMex.Forms
                                                     break;
 
                                                 case "DisplayPlugin":
-                                                    XmlNode config = ss;
-
                                                     XmlNode confign = null;
-                                                    foreach (XmlNode n in config.ChildNodes)
+                                                    foreach (XmlNode n in ss.ChildNodes)
                                                     {
                                                         switch (n.Name)
                                                         {
@@ -1041,10 +1033,8 @@ namespace ElroMex.Forms
                                                     break;
 
                                                 case "CrossPlugin":
-                                                    XmlNode configi = ss;
-
                                                     XmlNode configin = null;
-                                                    foreach (XmlNode n in configi.ChildNodes)
+                                                    foreach (XmlNode n in ss.ChildNodes)
                                                     {
                                                         switch (n.Name)
                                                         {
